@@ -1,5 +1,4 @@
-// Stand-in for the 2D slicer package's geometry (Vector2D, Pair2D, Math2D, Polygon2D, Slice2D; package not
-// present): plain polygons in double precision, boolean operations over Clipper2.
+// Stand-in for the 2D slicer package's geometry (package not present): polygons in doubles, booleans over Clipper2.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +11,7 @@ public class Vector2D
     public double x, y;
     public Vector2D(double x, double y) { this.x = x; this.y = y; }
     public Vector2D(Vector2 v) : this(v.x, v.y) { }
-    public Vector2D(Vector2D v) : this(v.x, v.y) { }
-    public Vector2 ToVector2() { return new Vector2((float)x, (float)y); }
+    public Vector2 ToVector2() => new Vector2((float)x, (float)y);
 }
 
 /// <summary>A line segment from A to B.</summary>
@@ -26,9 +24,8 @@ public class Pair2D
 /// <summary>Point, segment and polygon tests.</summary>
 public static class Math2D
 {
-    static double Cross(Vector2D o, Vector2D a, Vector2D b) { return (a.x - o.x) * (b.y - o.y) - (a.y - o.y) * (b.x - o.x); }
+    static double Cross(Vector2D o, Vector2D a, Vector2D b) => (a.x - o.x) * (b.y - o.y) - (a.y - o.y) * (b.x - o.x);
 
-    /// <summary>True when the segments cross at a point inside both (touching ends excluded).</summary>
     public static bool LineIntersectLine(Pair2D p, Pair2D q)
     {
         double d1 = Cross(p.A, p.B, q.A), d2 = Cross(p.A, p.B, q.B), d3 = Cross(q.A, q.B, p.A), d4 = Cross(q.A, q.B, p.B);
@@ -43,14 +40,12 @@ public static class Math2D
         return inside;
     }
 
-    /// <summary>True when every point of the inner polygon lies inside the outer one and no edges cross.</summary>
     public static bool PolyInPoly(Polygon2D outer, Polygon2D inner)
     {
         if (inner.pointsList.Count == 0 || !inner.pointsList.All(p => PointInPoly(p, outer))) return false;
         return !inner.Edges().Any(e => SliceIntersectPoly(new Pair2D(e.Item1, e.Item2), outer));
     }
 
-    /// <summary>True when the segment crosses an edge of the polygon (or of its holes).</summary>
     public static bool SliceIntersectPoly(Pair2D slice, Polygon2D poly)
     {
         return poly.Edges().Any(e => LineIntersectLine(slice, new Pair2D(e.Item1, e.Item2)));
@@ -62,7 +57,6 @@ public class Polygon2D
 {
     public enum PolygonType { Rectangle, Circle, Pentagon, Hexagon, Triangle }
 
-    /// <summary>Boolean operations keep this many decimals.</summary>
     internal const int Precision = 6;
 
     public List<Vector2D> pointsList = new List<Vector2D>();
@@ -103,14 +97,14 @@ public class Polygon2D
         return new Polygon2D(pointsList.Select(f).ToList(), holesList.Select(h => h.Map(f)).ToList());
     }
 
-    public Polygon2D ToOffset(Vector2D pos) { return Map(p => new Vector2D(p.x + pos.x, p.y + pos.y)); }
-    public Polygon2D ToWorldSpace(Transform t) { return Map(p => new Vector2D((Vector2)t.TransformPoint(p.ToVector2()))); }
-    public Polygon2D ToLocalSpace(Transform t) { return Map(p => new Vector2D((Vector2)t.InverseTransformPoint(p.ToVector2()))); }
+    public Polygon2D ToOffset(Vector2D pos) => Map(p => new Vector2D(p.x + pos.x, p.y + pos.y));
+    public Polygon2D ToWorldSpace(Transform t) => Map(p => new Vector2D((Vector2)t.TransformPoint(p.ToVector2())));
+    public Polygon2D ToLocalSpace(Transform t) => Map(p => new Vector2D((Vector2)t.InverseTransformPoint(p.ToVector2())));
 
-    public bool PointInPoly(Vector2D point) { return Math2D.PointInPoly(point, this); }
-    public bool PolyInPoly(Polygon2D poly) { return Math2D.PolyInPoly(this, poly); }
-    public double GetArea() { return Math.Abs(Clipper.Area(ToPaths())); }
-    public Vector2[] ToVector2Array() { return pointsList.Select(p => p.ToVector2()).ToArray(); }
+    public bool PointInPoly(Vector2D point) => Math2D.PointInPoly(point, this);
+    public bool PolyInPoly(Polygon2D poly) => Math2D.PolyInPoly(this, poly);
+    public double GetArea() => Math.Abs(Clipper.Area(ToPaths()));
+    public Vector2[] ToVector2Array() => pointsList.Select(p => p.ToVector2()).ToArray();
 
     internal PathsD ToPaths()
     {
@@ -124,7 +118,7 @@ public class Polygon2D
         return paths;
     }
 
-    /// <summary>Clipper output to polygons: a path inside an odd number of others is a hole of the smallest one holding it.</summary>
+    /// <summary>A path inside an odd number of others is a hole of the smallest one holding it.</summary>
     internal static List<Polygon2D> FromPaths(PathsD paths)
     {
         var rings = paths.Where(p => p.Count >= 3)

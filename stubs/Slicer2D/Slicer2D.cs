@@ -1,6 +1,5 @@
-// Stand-in for the 2D slicer package's Slicer2D and Slicer2DController (package not present): sliceable
-// objects take their polygon from their collider; cuts are Clipper2 boolean operations; pieces become
-// copies of the object with a PolygonCollider2D of the piece's shape.
+// Stand-in for the 2D slicer package's Slicer2D and Slicer2DController (package not present): objects
+// sliced by their collider's shape over Clipper2; pieces become copies holding a PolygonCollider2D.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,20 +12,17 @@ public class Slicer2D : MonoBehaviour
 {
     private static readonly List<Slicer2D> Registered = new List<Slicer2D>();
 
-    /// <summary>Each object about to be sliced is offered to every handler; any false keeps it from being sliced.</summary>
+    /// <summary>Every handler is offered each object about to be sliced; any false keeps it whole.</summary>
     public static event Func<GameObject, bool> CheckGrobalEvent;
 
-#pragma warning disable CA2255
     [System.Runtime.CompilerServices.ModuleInitializer]
-#pragma warning restore CA2255
     internal static void Hook()
     {
         EngineLoop.Resetting += () => { Registered.Clear(); CheckGrobalEvent = null; };
     }
 
-    public static List<Slicer2D> GetList() { return Registered.Where(s => s).ToList(); }
+    public static List<Slicer2D> GetList() => Registered.Where(s => s).ToList();
 
-    /// <summary>Runs every handler; true when none refused (or there are none).</summary>
     public static bool CheckGlobal(GameObject target)
     {
         var ok = true;
@@ -36,36 +32,17 @@ public class Slicer2D : MonoBehaviour
     }
 
     protected virtual void OnEnable() { if (!Registered.Contains(this)) Registered.Add(this); }
-    protected virtual void OnDisable() { Registered.Remove(this); }
-    protected virtual void OnDestroy() { Registered.Remove(this); }
+    protected virtual void OnDisable() => Registered.Remove(this);
+    protected virtual void OnDestroy() => Registered.Remove(this);
 
-    /// <summary>The collider's shape in local space (polygon, box, or a 24-gon for a circle); empty without one.</summary>
+    /// <summary>The collider's shape in local space (a circle as a 24-gon).</summary>
     public Polygon2D GetPolygon()
     {
-        var poly = new Polygon2D();
-        Vector2[] pts = null;
         var c = GetComponent<Collider2D>();
-        var pc = c as PolygonCollider2D;
-        var box = c as BoxCollider2D;
-        var circle = c as CircleCollider2D;
-        if (pc != null)
-        {
-            pts = pc.GetPath(0);
-            for (var i = 1; i < pc.pathCount; i++)
-                poly.holesList.Add(new Polygon2D(pc.GetPath(i).Select(p => new Vector2D(p + pc.offset)).ToList()));
-        }
-        else if (box != null)
-        {
-            float x = box.size.x / 2f, y = box.size.y / 2f;
-            pts = new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) };
-        }
-        else if (circle != null)
-            pts = Polygon2D.Create(Polygon2D.PolygonType.Circle, circle.radius).ToVector2Array();
-        if (pts != null) poly.pointsList = pts.Select(p => new Vector2D(p + c.offset)).ToList();
-        return poly;
+        var rings = c ? c.LocalPaths().Select(r => new Polygon2D(r.Select(p => new Vector2D(p + c.offset)).ToList())).ToList() : null;
+        return rings == null || rings.Count == 0 ? new Polygon2D() : new Polygon2D(rings[0].pointsList, rings.Skip(1).ToList());
     }
 
-    /// <summary>Cuts this object along a world-space segment that crosses it; the pieces replace it.</summary>
     public Slice2D LinearSlice(Pair2D slice)
     {
         var result = API.LinearSlice(GetPolygon().ToWorldSpace(transform), slice);
@@ -73,7 +50,7 @@ public class Slicer2D : MonoBehaviour
         return result;
     }
 
-    /// <summary>Replaces this object by one copy per world-space piece, each with the piece as its PolygonCollider2D.</summary>
+    /// <summary>Replaces this object by a copy per world-space piece, shaped by a PolygonCollider2D.</summary>
     public List<GameObject> PerformResult(List<Polygon2D> result, Slice2D slice)
     {
         var made = new List<GameObject>();
@@ -105,7 +82,7 @@ public class Slicer2D : MonoBehaviour
     /// <summary>Polygon cuts in world space.</summary>
     public static class API
     {
-        /// <summary>Splits a polygon along a segment; pieces only when the segment crosses it fully (two or more).</summary>
+        /// <summary>Splits along a segment; no pieces unless it crosses the polygon fully.</summary>
         public static Slice2D LinearSlice(Polygon2D polygon, Pair2D slice)
         {
             var result = new Slice2D { slice = new List<Vector2D> { slice.A, slice.B } };
@@ -120,7 +97,7 @@ public class Slicer2D : MonoBehaviour
             return result;
         }
 
-        /// <summary>Cuts a polygon by another: the parts outside and inside it; none when they do not overlap.</summary>
+        /// <summary>The parts outside and inside the slice polygon; none when they do not overlap.</summary>
         public static Slice2D PolygonSlice(Polygon2D polygon, Polygon2D slicePolygon)
         {
             var result = new Slice2D { slice = new List<Vector2D>(slicePolygon.pointsList) };
@@ -141,17 +118,16 @@ public interface IPressPositionQueue
     Queue<Vector3> UpPosition { get; }
 }
 
-/// <summary>Turns a pointer swipe (press to release, left button) into a cut of the sliceable objects the segment crosses.</summary>
+/// <summary>Turns a swipe (left button press to release) into a cut of the objects it crosses.</summary>
 public class Slicer2DController : MonoBehaviour
 {
-    /// <summary>Raised with the slices of one swipe when something was cut into pieces.</summary>
     public static event Action<List<Slice2D>> SliceResultEvent;
 
     /// <summary>While it holds positions, each press and release is taken from it instead of the pointer.</summary>
     public IPressPositionQueue PressPositionQueue { get; set; }
 
-    public bool IsPressed { get; private set; }
-    public Vector2 PressPosition { get; private set; }
+    private bool _pressed;
+    private Vector2 _from;
 
     private void Update()
     {
@@ -159,17 +135,17 @@ public class Slicer2DController : MonoBehaviour
         {
             var p = Pointer();
             if (p == null) return;
-            PressPosition = Take(PressPositionQueue?.DownPosition) ?? p.Value;
-            IsPressed = true;
+            _from = Take(PressPositionQueue?.DownPosition) ?? p.Value;
+            _pressed = true;
         }
-        if (IsPressed && Input.GetMouseButtonUp(0))
+        if (_pressed && Input.GetMouseButtonUp(0))
         {
-            IsPressed = false;
-            Slice(PressPosition, Take(PressPositionQueue?.UpPosition) ?? Pointer() ?? PressPosition);
+            _pressed = false;
+            Slice(_from, Take(PressPositionQueue?.UpPosition) ?? Pointer() ?? _from);
         }
     }
 
-    static Vector2? Take(Queue<Vector3> queue) { return queue != null && queue.Count > 0 ? (Vector2)queue.Dequeue() : (Vector2?)null; }
+    static Vector2? Take(Queue<Vector3> queue) => queue != null && queue.Count > 0 ? (Vector2)queue.Dequeue() : (Vector2?)null;
 
     static Vector2? Pointer()
     {
@@ -177,7 +153,7 @@ public class Slicer2DController : MonoBehaviour
         return cam ? (Vector2)cam.ScreenToWorldPoint(Input.mousePosition) : (Vector2?)null;
     }
 
-    /// <summary>Cuts along a world segment: each crossed object is offered to Slicer2D.CheckGrobalEvent, then sliced.</summary>
+    /// <summary>Cuts each object the world segment crosses, unless Slicer2D.CheckGrobalEvent refuses it.</summary>
     public List<Slice2D> Slice(Vector2 from, Vector2 to)
     {
         var results = new List<Slice2D>();

@@ -5,10 +5,11 @@ using PrimeFramework.Ads.Networks;
 using PrimeFramework.Ads.Networks.Vendors;
 using UniRx;
 using UnityEngine;
-using AppLovin = PrimeFramework.Ads.Networks.AppLovin;
 
 namespace PrimeFramework.Ads
 {
+    using AppLovin = PrimeFramework.Ads.Networks.AppLovin;
+
     /// <summary>
     /// Picks ad networks by weighted lottery and chains them so that each failure falls through to
     /// the next network drawn.

@@ -47,11 +47,11 @@ namespace UnityEngine
             _sleeping = false;
         }
 
-        public void MovePosition(Vector2 p) { position = p; }
+        public void MovePosition(Vector2 p) => position = p;
         public void Sleep() { _sleeping = true; velocity = Vector2.zero; angularVelocity = 0f; }
-        public void WakeUp() { _sleeping = false; }
-        public bool IsSleeping() { return _sleeping; }
-        public bool IsAwake() { return !_sleeping; }
+        public void WakeUp() => _sleeping = false;
+        public bool IsSleeping() => _sleeping;
+        public bool IsAwake() => !_sleeping;
     }
 
     [System.Serializable]
@@ -63,9 +63,9 @@ namespace UnityEngine
         public Rigidbody2D connectedBody;
         public bool enableCollision;
         public float breakForce = float.PositiveInfinity;
-        public Vector2 reactionForce { get { return Vector2.zero; } }
-        public Rigidbody2D attachedRigidbody { get { return GetComponent<Rigidbody2D>(); } }
-        public Vector2 GetReactionForce(float timeStep) { return Vector2.zero; }
+        public Vector2 reactionForce => Vector2.zero;
+        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
+        public Vector2 GetReactionForce(float timeStep) => Vector2.zero;
     }
 
     public class AnchoredJoint2D : Joint2D

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's 2D colliders (engine not present): shapes in world space, no contacts solved.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -10,7 +11,7 @@ namespace UnityEngine
         public Vector2 offset;
 
         /// <summary>The Rigidbody2D on this object or its nearest parent that has one.</summary>
-        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         /// <summary>World-space bounding box of the shape.</summary>
         public Bounds bounds
@@ -24,11 +25,13 @@ namespace UnityEngine
 
         public bool OverlapPoint(Vector2 point) { var s = GetShape(); return s != null && s.Contains(point); }
 
-        internal virtual Shape2D GetShape() { return null; }
+        /// <summary>The shape's outline paths in local space, before the offset.</summary>
+        internal virtual Vector2[][] LocalPaths() => new Vector2[0][];
+        internal virtual Shape2D GetShape() => LocalPaths().Length == 0 ? null : Polygon(LocalPaths());
 
-        internal Vector2 ToWorld(Vector2 local) { return transform.TransformPoint(local + offset); }
+        internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(local + offset);
 
-        internal Shape2D Polygon(params Vector2[][] localPaths)
+        internal Shape2D Polygon(Vector2[][] localPaths)
         {
             var paths = new Vector2[localPaths.Length][];
             for (var i = 0; i < paths.Length; i++) paths[i] = Array.ConvertAll(localPaths[i], ToWorld);
@@ -41,10 +44,10 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        internal override Shape2D GetShape()
+        internal override Vector2[][] LocalPaths()
         {
             float x = size.x / 2f, y = size.y / 2f;
-            return Polygon(new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) });
+            return new[] { new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) } };
         }
     }
 
@@ -52,6 +55,9 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
+
+        internal override Vector2[][] LocalPaths() =>
+            new[] { Enumerable.Range(0, 24).Select(i => new Vector2(Mathf.Cos(i * Mathf.PI / 12f), Mathf.Sin(i * Mathf.PI / 12f)) * radius).ToArray() };
 
         internal override Shape2D GetShape()
         {
@@ -82,7 +88,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] GetPath(int index) { return index < _paths.Length ? (Vector2[])_paths[index].Clone() : new Vector2[0]; }
+        public Vector2[] GetPath(int index) => index < _paths.Length ? (Vector2[])_paths[index].Clone() : new Vector2[0];
 
         public void SetPath(int index, Vector2[] path)
         {
@@ -90,6 +96,6 @@ namespace UnityEngine
             _paths[index] = (Vector2[])path.Clone();
         }
 
-        internal override Shape2D GetShape() { return Polygon(_paths); }
+        internal override Vector2[][] LocalPaths() => _paths;
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
         public Vector2[][] Paths;
         public Vector2 Center;
         public float Radius;
-        public bool IsCircle { get { return Paths == null; } }
+        public bool IsCircle => Paths == null;
 
         public static Shape2D Circle(Vector2 c, float r) { return new Shape2D { Center = c, Radius = r }; }
 
@@ -51,7 +51,7 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Distance along the unit ray to the shape (0 from inside), or -1 when missed.</summary>
+        /// <summary>Distance along a unit ray (0 from inside), -1 on a miss.</summary>
         public float Raycast(Vector2 origin, Vector2 dir)
         {
             if (Contains(origin)) return 0f;
@@ -86,7 +86,7 @@ namespace UnityEngine
             return new Bounds((min + max) * 0.5f, max - min);
         }
 
-        public static float Cross(Vector2 a, Vector2 b) { return a.x * b.y - a.y * b.x; }
+        public static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;
 
         public static float SegmentDistance(Vector2 a, Vector2 b, Vector2 p)
         {

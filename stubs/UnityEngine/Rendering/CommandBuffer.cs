@@ -20,12 +20,12 @@ namespace UnityEngine.Rendering
         public readonly List<string> Commands = new List<string>();
 
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex = 0, int shaderPass = -1,
-            MaterialPropertyBlock properties = null) { Commands.Add("DrawMesh"); }
+            MaterialPropertyBlock properties = null) => Commands.Add("DrawMesh");
 
-        public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1) { Commands.Add("DrawRenderer"); }
-        public void Clear() { Commands.Clear(); }
-        public void Release() { Commands.Clear(); }
-        public void Dispose() { Release(); }
+        public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1) => Commands.Add("DrawRenderer");
+        public void Clear() => Commands.Clear();
+        public void Release() => Commands.Clear();
+        public void Dispose() => Release();
     }
 }
 
@@ -35,14 +35,11 @@ namespace UnityEngine
     {
         private readonly List<KeyValuePair<CameraEvent, CommandBuffer>> _buffers = new List<KeyValuePair<CameraEvent, CommandBuffer>>();
         public RenderTexture targetTexture;
-        /// <summary>How many times Render() was called.</summary>
-        public int RenderCount { get; private set; }
-
-        public void Render() { RenderCount++; }
-        public int commandBufferCount { get { return _buffers.Count; } }
-        public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) { _buffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer)); }
-        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer) { _buffers.RemoveAll(p => p.Key == evt && p.Value == buffer); }
-        public void RemoveAllCommandBuffers() { _buffers.Clear(); }
-        public CommandBuffer[] GetCommandBuffers(CameraEvent evt) { return _buffers.FindAll(p => p.Key == evt).ConvertAll(p => p.Value).ToArray(); }
+        public void Render() { }
+        public int commandBufferCount => _buffers.Count;
+        public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) => _buffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
+        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer) => _buffers.RemoveAll(p => p.Key == evt && p.Value == buffer);
+        public void RemoveAllCommandBuffers() => _buffers.Clear();
+        public CommandBuffer[] GetCommandBuffers(CameraEvent evt) => _buffers.FindAll(p => p.Key == evt).ConvertAll(p => p.Value).ToArray();
     }
 }

@@ -31,24 +31,23 @@ namespace UnityEngine
     {
         internal Dictionary<int, object> Values = new Dictionary<int, object>();
 
-        public bool isEmpty { get { return Values.Count == 0; } }
-        public void Clear() { Values.Clear(); }
+        public bool isEmpty => Values.Count == 0;
+        public void Clear() => Values.Clear();
         internal MaterialPropertyBlock Copy() { var b = new MaterialPropertyBlock(); b.CopyFrom(this); return b; }
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var kv in o.Values) Values[kv.Key] = kv.Value; }
         internal T Get<T>(string name, T fallback) { object v; return Values.TryGetValue(Shader.PropertyToID(name), out v) && v is T t ? t : fallback; }
-        public bool HasProperty(string name) { return Values.ContainsKey(Shader.PropertyToID(name)); }
-        public void SetColor(int id, Color v) { Values[id] = v; }
-        public void SetColor(string name, Color v) { SetColor(Shader.PropertyToID(name), v); }
-        public Color GetColor(string name) { return Get(name, new Color(0f, 0f, 0f, 0f)); }
-        public void SetFloat(int id, float v) { Values[id] = v; }
-        public void SetFloat(string name, float v) { SetFloat(Shader.PropertyToID(name), v); }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public void SetVector(int id, Vector4 v) { Values[id] = v; }
-        public void SetVector(string name, Vector4 v) { SetVector(Shader.PropertyToID(name), v); }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
-        public void SetTexture(int id, Texture v) { Values[id] = v; }
-        public void SetTexture(string name, Texture v) { SetTexture(Shader.PropertyToID(name), v); }
-        public Texture GetTexture(string name) { return Get<Texture>(name, null); }
+        public void SetColor(int id, Color v) => Values[id] = v;
+        public void SetColor(string name, Color v) => SetColor(Shader.PropertyToID(name), v);
+        public Color GetColor(string name) => Get(name, new Color(0f, 0f, 0f, 0f));
+        public void SetFloat(int id, float v) => Values[id] = v;
+        public void SetFloat(string name, float v) => SetFloat(Shader.PropertyToID(name), v);
+        public float GetFloat(string name) => Get(name, 0f);
+        public void SetVector(int id, Vector4 v) => Values[id] = v;
+        public void SetVector(string name, Vector4 v) => SetVector(Shader.PropertyToID(name), v);
+        public Vector4 GetVector(string name) => Get(name, Vector4.zero);
+        public void SetTexture(int id, Texture v) => Values[id] = v;
+        public void SetTexture(string name, Texture v) => SetTexture(Shader.PropertyToID(name), v);
+        public Texture GetTexture(string name) => Get<Texture>(name, null);
     }
 
     /// <summary>A material: its shader, render queue and property values.</summary>
@@ -70,15 +69,14 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public bool HasProperty(string name) { return _p.HasProperty(name); }
-        public void SetColor(string name, Color v) { _p.SetColor(name, v); }
-        public Color GetColor(string name) { return _p.GetColor(name); }
-        public void SetFloat(string name, float v) { _p.SetFloat(name, v); }
-        public float GetFloat(string name) { return _p.GetFloat(name); }
-        public void SetVector(string name, Vector4 v) { _p.SetVector(name, v); }
-        public Vector4 GetVector(string name) { return _p.GetVector(name); }
-        public void SetTexture(string name, Texture v) { _p.SetTexture(name, v); }
-        public Texture GetTexture(string name) { return _p.GetTexture(name); }
+        public void SetColor(string name, Color v) => _p.SetColor(name, v);
+        public Color GetColor(string name) => _p.GetColor(name);
+        public void SetFloat(string name, float v) => _p.SetFloat(name, v);
+        public float GetFloat(string name) => _p.GetFloat(name);
+        public void SetVector(string name, Vector4 v) => _p.SetVector(name, v);
+        public Vector4 GetVector(string name) => _p.GetVector(name);
+        public void SetTexture(string name, Texture v) => _p.SetTexture(name, v);
+        public Texture GetTexture(string name) => _p.GetTexture(name);
     }
 
     /// <summary>Mesh arrays; the getters return copies as the engine does.</summary>
@@ -89,20 +87,20 @@ namespace UnityEngine
         private Color[] _colors = new Color[0];
         private int[] _triangles = new int[0];
 
-        public Mesh() { name = ""; }
+        public Mesh() => name = "";
 
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return _vertices.Length; } }
+        public int vertexCount => _vertices.Length;
         public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = (Vector3[])value.Clone(); } }
         public Vector3[] normals { get { return (Vector3[])_normals.Clone(); } set { _normals = (Vector3[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = (Vector2[])value.Clone(); } }
         public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = (Color[])value.Clone(); } }
         public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = (int[])value.Clone(); } }
 
-        public void SetVertices(List<Vector3> v) { _vertices = v.ToArray(); }
+        public void SetVertices(List<Vector3> v) => _vertices = v.ToArray();
         public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) _uv = v.ToArray(); }
-        public void SetTriangles(int[] t, int submesh) { _triangles = (int[])t.Clone(); }
-        public void SetTriangles(List<int> t, int submesh) { _triangles = t.ToArray(); }
+        public void SetTriangles(int[] t, int submesh) => _triangles = (int[])t.Clone();
+        public void SetTriangles(List<int> t, int submesh) => _triangles = t.ToArray();
 
         public void Clear()
         {

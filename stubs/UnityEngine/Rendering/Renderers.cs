@@ -4,17 +4,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
     public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
 
-    /// <summary>A renderer: enabled, materials (shared, or instanced on first <c>material</c> read), sorting, bounds.</summary>
+    /// <summary>A renderer: enabled, materials (instanced on first <c>material</c> read), sorting, bounds.</summary>
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        private bool _ownsMaterials;
+        [NonSerialized] private bool _ownsMaterials;
         private MaterialPropertyBlock _block;
 
         public Material sharedMaterial
@@ -43,10 +42,10 @@ namespace UnityEngine
             set { sharedMaterials = (Material[])value.Clone(); _ownsMaterials = true; }
         }
 
-        /// <summary>World-space box; a point at the transform unless the renderer knows its extent.</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        /// <summary>World-space box (a point at the transform unless the extent is known).</summary>
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
-        public void SetPropertyBlock(MaterialPropertyBlock block) { _block = block == null ? null : block.Copy(); }
+        public void SetPropertyBlock(MaterialPropertyBlock block) => _block = block == null ? null : block.Copy();
 
         public void GetPropertyBlock(MaterialPropertyBlock dest)
         {
@@ -74,15 +73,7 @@ namespace UnityEngine
         public Color color = Color.white;
         public bool flipX;
         public bool flipY;
-        public SpriteDrawMode drawMode;
-        [SerializeField] private Vector2 _size = Vector2.one;
-
-        /// <summary>The sprite's size in Simple mode, else the size set.</summary>
-        public Vector2 size
-        {
-            get { return drawMode == SpriteDrawMode.Simple && sprite ? (Vector2)sprite.bounds.size : _size; }
-            set { _size = value; }
-        }
+        public Vector2 size = Vector2.one;
 
         public override Bounds bounds
         {
@@ -119,12 +110,12 @@ namespace UnityEngine
             set { Array.Resize(ref _positions, Math.Max(0, value)); }
         }
 
-        public Vector3 GetPosition(int index) { return _positions[index]; }
+        public Vector3 GetPosition(int index) => _positions[index];
 
-        public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
+        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
 
         /// <summary>Copies up to positionCount positions; the count is unchanged.</summary>
-        public void SetPositions(Vector3[] positions) { Array.Copy(positions, _positions, Math.Min(_positions.Length, positions.Length)); }
+        public void SetPositions(Vector3[] positions) => Array.Copy(positions, _positions, Math.Min(_positions.Length, positions.Length));
 
         public int GetPositions(Vector3[] positions)
         {
@@ -133,7 +124,7 @@ namespace UnityEngine
             return n;
         }
 
-        public override Bounds bounds { get { return WorldBox(_positions, !useWorldSpace); } }
+        public override Bounds bounds => WorldBox(_positions, !useWorldSpace);
     }
 
     /// <summary>A trail: settings only; it never records points.</summary>
@@ -146,7 +137,6 @@ namespace UnityEngine
         public float widthMultiplier = 1f;
         public Color startColor = Color.white;
         public Color endColor = Color.white;
-        public int positionCount { get { return 0; } }
         public void Clear() { }
     }
 

@@ -13,8 +13,8 @@ namespace UnityEngine
     public class Texture : Object
     {
         protected int w, h;
-        public int width { get { return w; } }
-        public int height { get { return h; } }
+        public int width => w;
+        public int height => h;
         public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode;
     }
@@ -36,16 +36,11 @@ namespace UnityEngine
 
         public bool Reinitialize(int width, int height) { w = width; h = height; _pixels = new Color[w * h]; return true; }
 
-        int Index(int x, int y)
-        {
-            if (wrapMode == TextureWrapMode.Clamp) { x = Mathf.Clamp(x, 0, w - 1); y = Mathf.Clamp(y, 0, h - 1); }
-            else { x = ((x % w) + w) % w; y = ((y % h) + h) % h; }
-            return y * w + x;
-        }
+        int Index(int x, int y) => Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1);
 
-        public Color GetPixel(int x, int y) { return _pixels[Index(x, y)]; }
-        public void SetPixel(int x, int y, Color color) { _pixels[Index(x, y)] = color; }
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
+        public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
+        public void SetPixel(int x, int y, Color color) => _pixels[Index(x, y)] = color;
+        public Color[] GetPixels() => (Color[])_pixels.Clone();
 
         public void SetPixels(Color[] colors)
         {
@@ -55,7 +50,7 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
-        /// <summary>Copies from RenderTexture.active (or the screen); both hold nothing drawn, so the block becomes clear.</summary>
+        /// <summary>Reads from the active target, where nothing is drawn: the block becomes clear.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
             for (var y = 0; y < (int)source.height; y++)
@@ -64,31 +59,26 @@ namespace UnityEngine
                         _pixels[(destY + y) * w + destX + x] = new Color(0f, 0f, 0f, 0f);
         }
 
+        int Flip(int k) => (h - 1 - k / w) * w + k % w;
+
         internal byte[] ToRgbaTopDown()
         {
-            var bytes = new byte[w * h * 4];
-            for (var y = 0; y < h; y++)
-                for (var x = 0; x < w; x++)
-                {
-                    var c = _pixels[(h - 1 - y) * w + x];
-                    var i = (y * w + x) * 4;
-                    bytes[i] = B(c.r); bytes[i + 1] = B(c.g); bytes[i + 2] = B(c.b); bytes[i + 3] = B(c.a);
-                }
-            return bytes;
+            var b = new byte[w * h * 4];
+            for (var k = 0; k < w * h; k++)
+            {
+                var c = _pixels[Flip(k)];
+                b[4 * k] = B(c.r); b[4 * k + 1] = B(c.g); b[4 * k + 2] = B(c.b); b[4 * k + 3] = B(c.a);
+            }
+            return b;
         }
 
-        internal void FromRgbaTopDown(byte[] bytes, int width, int height)
+        internal void FromRgbaTopDown(byte[] b, int width, int height)
         {
             Reinitialize(width, height);
-            for (var y = 0; y < h; y++)
-                for (var x = 0; x < w; x++)
-                {
-                    var i = (y * w + x) * 4;
-                    _pixels[(h - 1 - y) * w + x] = new Color(bytes[i] / 255f, bytes[i + 1] / 255f, bytes[i + 2] / 255f, bytes[i + 3] / 255f);
-                }
+            for (var k = 0; k < w * h; k++) _pixels[Flip(k)] = new Color(b[4 * k] / 255f, b[4 * k + 1] / 255f, b[4 * k + 2] / 255f, b[4 * k + 3] / 255f);
         }
 
-        static byte B(float v) { return (byte)Mathf.Clamp(Mathf.RoundToInt(v * 255f), 0, 255); }
+        static byte B(float v) => (byte)Mathf.Clamp(Mathf.RoundToInt(v * 255f), 0, 255);
     }
 
     /// <summary>PNG encoding and decoding of Texture2D.</summary>
@@ -104,7 +94,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Replaces size and pixels with the image's; false when the data is not an image.</summary>
         public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable = false)
         {
             try
@@ -117,13 +106,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A render target of a given size; nothing is ever drawn into it.</summary>
+    /// <summary>A render target; nothing is drawn into it.</summary>
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
         public int depth;
         public RenderTextureFormat format;
-        private bool _created;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
@@ -132,12 +120,10 @@ namespace UnityEngine
             w = width; h = height; this.depth = depth; this.format = format; name = "";
         }
 
-        public bool Create() { return _created = true; }
-        public bool IsCreated() { return _created; }
-        public void Release() { _created = false; }
+        public void Release() { }
     }
 
-    /// <summary>A rectangle of a texture with a pivot (kept in pixels) and a pixels-per-unit scale.</summary>
+    /// <summary>A texture rectangle with a pivot (in pixels) and pixels per unit.</summary>
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
@@ -145,7 +131,6 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
-        /// <summary>The pivot is given relative to the rect (0..1).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             return new Sprite
@@ -155,11 +140,10 @@ namespace UnityEngine
             };
         }
 
-        Vector2 Min { get { return -pivot / pixelsPerUnit; } }
-        Vector2 Max { get { return (rect.size - pivot) / pixelsPerUnit; } }
+        Vector2 Min => -pivot / pixelsPerUnit;
+        Vector2 Max => (rect.size - pivot) / pixelsPerUnit;
 
-        /// <summary>Local-space box in units, around the pivot.</summary>
-        public Bounds bounds { get { return new Bounds((Min + Max) * 0.5f, Max - Min); } }
+        public Bounds bounds => new Bounds((Min + Max) * 0.5f, Max - Min);
 
         public Vector2[] vertices { get { return new[] { Min, new Vector2(Max.x, Min.y), Max, new Vector2(Min.x, Max.y) }; } }
         public ushort[] triangles { get { return new ushort[] { 0, 3, 2, 2, 1, 0 }; } }
@@ -184,14 +168,12 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
-    /// <summary>Registers the PNG loaders of Sprite and Texture2D with Resources (done at assembly load; calling again is harmless).</summary>
+    /// <summary>Registers PNG loaders of Sprite and Texture2D with Resources (at assembly load; repeat calls are harmless).</summary>
     public static class RenderingResources
     {
         private static bool _done;
 
-#pragma warning disable CA2255
         [System.Runtime.CompilerServices.ModuleInitializer]
-#pragma warning restore CA2255
         public static void Register()
         {
             if (_done) return;

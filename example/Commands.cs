@@ -1,5 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -12,14 +19,86 @@ namespace Example
         {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return "";
+            float F(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
             switch (words[0])
             {
+                case "show":
+                    return Show();
+                case "click":
+                    return Press<Button>(words[1], b => b.Click());
+                case "toggle":
+                    return Press<Toggle>(words[1], t => t.Click());
+                case "tap":
+                    Pointer(new Vector3(F(1), F(2)), true);
+                    Pointer(new Vector3(F(1), F(2)), false);
+                    return "ok";
+                case "swipe":
+                    var from = new Vector3(F(1), F(2));
+                    var to = new Vector3(F(3), F(4));
+                    Pointer(from, true);
+                    for (var i = 1; i <= 10; i++) Pointer(Vector3.Lerp(from, to, i / 10f), true);
+                    Pointer(to, false);
+                    return "ok";
+                case "move":
+                    var target = Live().FirstOrDefault(g => g.name == words[1]);
+                    if (target == null) return $"no {words[1]}";
+                    target.transform.position = new Vector3(F(2), F(3), target.transform.position.z);
+                    Host.Wait(Host.FrameTime);
+                    return "ok";
                 case "wait":
-                    Host.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    Host.Wait(F(1));
                     return "ok";
                 default:
                     return $"unknown command: {words[0]}";
             }
+        }
+
+        /// <summary>
+        /// Active objects of every loaded scene, parents first.
+        /// </summary>
+        public static IEnumerable<GameObject> Live()
+        {
+            var scenes = Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt).ToList();
+            var roots = scenes.SelectMany(s => s.GetRootGameObjects()).ToList();
+            var kept = roots.FirstOrDefault(r => r.scene.name == "DontDestroyOnLoad");
+            if (kept != null) roots.AddRange(kept.scene.GetRootGameObjects().Except(roots));
+            return roots.SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject);
+        }
+
+        private static string Press<T>(string name, Func<T, bool> press) where T : Component
+        {
+            var found = Live().Select(g => g.GetComponent<T>()).Where(c => c != null && c.name == name).ToList();
+            if (found.Count == 0) return $"no {typeof(T).Name.ToLower()} {name}";
+            var pressed = found.Any(press);
+            Host.Wait(Host.FrameTime);
+            return pressed ? $"{name} pressed" : $"{name} does not take the press";
+        }
+
+        private static void Pointer(Vector3 screenPoint, bool down)
+        {
+            Input.SetMouse(screenPoint, down);
+            Host.Wait(Host.FrameTime);
+        }
+
+        private static string Show()
+        {
+            var text = new StringBuilder();
+            var scenes = Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt);
+            text.AppendLine("scenes: " + string.Join(", ", scenes.Select(s => s == SceneManager.GetActiveScene() ? s.name + " (active)" : s.name)));
+            foreach (var go in Live())
+            {
+                var parts = new List<string>();
+                var label = go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;
+                if (label != null) parts.Add($"\"{label}\"");
+                var toggle = go.GetComponent<Toggle>();
+                if (toggle != null) parts.Add(toggle.isOn ? "[on]" : "[off]");
+                var button = go.GetComponent<Button>();
+                if (button != null && button.CanClick()) parts.Add("[button]");
+                if (go.GetComponents<MonoBehaviour>().Any(c => c.GetType().Name.EndsWith("Window"))) parts.Add("[window]");
+                if (parts.Count > 0) text.AppendLine($"  {go.scene.name}: {go.name} {string.Join(" ", parts)}");
+            }
+
+            return text.ToString().TrimEnd();
         }
     }
 }

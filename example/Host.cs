@@ -43,6 +43,17 @@ namespace Example
         }
 
         /// <summary>
+        /// Starts the game as the engine does at launch: an empty first scene, then the game's
+        /// [RuntimeInitializeOnLoadMethod] start, then frames until the first screen is up.
+        /// </summary>
+        public static void Start(string dataDir)
+        {
+            Reset(dataDir);
+            EngineLoop.RunInitializers(typeof(PrimeFramework.DI.Container).Assembly);
+            Wait(2f);
+        }
+
+        /// <summary>
         /// Steps frames for the given seconds of game time.
         /// </summary>
         public static void Wait(float seconds)

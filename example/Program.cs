@@ -12,7 +12,7 @@ namespace Example
         {
             var dataDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "CutTheBalloon");
             Directory.CreateDirectory(dataDir);
-            Host.Reset(dataDir);
+            Host.Start(dataDir);
             string line;
             while ((line = Console.ReadLine()) != null)
             {

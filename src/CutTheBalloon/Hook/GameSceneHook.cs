@@ -18,7 +18,7 @@ namespace CutTheBalloon.Hook {
         private void Initialize() {
             // Captured first so the starting scene is set back as active after the additive loads
             // finish.
-            Scene activeScene = SceneManager.GetActiveScene();
+            UnityEngine.SceneManagement.Scene activeScene = SceneManager.GetActiveScene();
             SceneManager.LoadSceneAsync(SceneInfo.SceneName(SceneInfo.SceneEnum.CutTheBalloon_Scenes_Header),
                     LoadSceneMode.Additive)
                 .AsObservable()

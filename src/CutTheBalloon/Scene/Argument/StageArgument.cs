@@ -10,7 +10,7 @@ namespace CutTheBalloon.Scene.Argument
 		/// </summary>
 		public int PlayCount { get; private set; } = 1;
 
-		public StageArgument(Stage stage, bool useHint, int starCount = 3)
+		public StageArgument(Database.Stage stage, bool useHint, int starCount = 3)
 		{
 			Stage = stage;
 			UseHint = useHint;
@@ -18,7 +18,7 @@ namespace CutTheBalloon.Scene.Argument
 		}
 
 		[NotNull]
-		public Stage Stage { get; }
+		public Database.Stage Stage { get; }
 		public int StarCount { get; }
 		public bool UseHint { get; }
 

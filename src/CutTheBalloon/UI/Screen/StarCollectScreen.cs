@@ -3,7 +3,6 @@ using CutTheBalloon.Audio;
 using CutTheBalloon.UI.CustomButton;
 using PrimeFramework.Audio;
 using PrimeFramework.DI;
-using PrimeFramework.Extension;
 using PrimeFramework.URP.Screen;
 using PrimeFramework.URP.Ui;
 using UniRx;

@@ -17,8 +17,6 @@ namespace UniRx
         public override bool Equals(object obj) => obj is Unit;
         public override int GetHashCode() => 0;
         public override string ToString() => "()";
-        public static bool operator ==(Unit a, Unit b) => true;
-        public static bool operator !=(Unit a, Unit b) => false;
     }
 
     /// <summary>Factory of plain disposables.</summary>
@@ -43,13 +41,13 @@ namespace UniRx
         public CompositeDisposable() { }
         public CompositeDisposable(params IDisposable[] disposables) { _items.AddRange(disposables); }
 
-        public bool IsDisposed { get; private set; }
+        private bool _disposed;
         public int Count => _items.Count;
         public bool IsReadOnly => false;
 
         public void Add(IDisposable item)
         {
-            if (IsDisposed) item?.Dispose();
+            if (_disposed) item?.Dispose();
             else _items.Add(item);
         }
 
@@ -70,8 +68,8 @@ namespace UniRx
 
         public void Dispose()
         {
-            if (IsDisposed) return;
-            IsDisposed = true;
+            if (_disposed) return;
+            _disposed = true;
             Clear();
         }
 
@@ -174,7 +172,6 @@ namespace UniRx
     /// <summary>Runs actions now or later.</summary>
     public interface IScheduler
     {
-        DateTimeOffset Now { get; }
         IDisposable Schedule(Action action);
         IDisposable Schedule(TimeSpan dueTime, Action action);
     }
@@ -186,8 +183,6 @@ namespace UniRx
 
         private sealed class MainThreadScheduler : IScheduler
         {
-            public DateTimeOffset Now => DateTimeOffset.UnixEpoch + TimeSpan.FromSeconds(Time.time);
-
             public IDisposable Schedule(Action action) =>
                 FrameHub.Add(FrameCountType.Update, () => { action(); return false; });
 
@@ -207,9 +202,9 @@ namespace UniRx
     }
 
     /// <summary>
-    /// Per-frame jobs run by the engine loop: Update jobs at FrameStarted, FixedUpdate at PhysicsStep,
-    /// EndOfFrame at FrameEnded. A job first runs in the frame after it was added and runs each frame
-    /// until it returns false or is disposed. Errors are logged, as the engine logs a failed coroutine.
+    /// Per-frame jobs run by the engine loop: Update jobs at FrameStarted, EndOfFrame jobs at FrameEnded.
+    /// A job first runs in the frame after it was added and runs each frame until it returns false or
+    /// is disposed. Errors are logged, as the engine logs a failed coroutine.
     /// </summary>
     internal static class FrameHub
     {
@@ -221,12 +216,11 @@ namespace UniRx
             public void Dispose() => Dead = true;
         }
 
-        private static readonly List<Job>[] Jobs = { new List<Job>(), new List<Job>(), new List<Job>() };
+        private static readonly List<Job>[] Jobs = { new List<Job>(), new List<Job>() };
 
         static FrameHub()
         {
             EngineLoop.FrameStarted += () => Run(Jobs[(int)FrameCountType.Update]);
-            EngineLoop.PhysicsStep += () => Run(Jobs[(int)FrameCountType.FixedUpdate]);
             EngineLoop.FrameEnded += () => Run(Jobs[(int)FrameCountType.EndOfFrame]);
             EngineLoop.Resetting += () =>
             {

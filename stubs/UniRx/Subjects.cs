@@ -5,9 +5,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UniRx
 {
-    /// <summary>An observer that is also an observable.</summary>
-    public interface ISubject<T> : IObserver<T>, IObservable<T> { }
-
     /// <summary>Observers kept as an array snapshot, so notifying survives (un)subscribing from handlers.</summary>
     internal sealed class ObserverList<T>
     {
@@ -78,13 +75,11 @@ namespace UniRx
     }
 
     /// <summary>Hot multicast subject. After completion new observers get the end at once; after Dispose every call throws.</summary>
-    public sealed class Subject<T> : ISubject<T>, IDisposable
+    public sealed class Subject<T> : IObserver<T>, IObservable<T>, IDisposable
     {
         private readonly ObserverList<T> _observers = new ObserverList<T>();
         private bool _stopped, _disposed;
         private Exception _error;
-
-        public bool HasObservers => !_stopped && !_disposed && _observers.Items.Length > 0;
 
         public void OnNext(T value)
         {
@@ -135,13 +130,6 @@ namespace UniRx
     public interface IReadOnlyReactiveProperty<T> : IObservable<T>
     {
         T Value { get; }
-        bool HasValue { get; }
-    }
-
-    /// <summary>A settable value whose changes can be observed.</summary>
-    public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-    {
-        new T Value { get; set; }
     }
 
     /// <summary>
@@ -149,7 +137,7 @@ namespace UniRx
     /// different, unless forced). Dispose completes the observers.
     /// </summary>
     [Serializable]
-    public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+    public class ReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IDisposable
     {
         private readonly ObserverList<T> _observers = new ObserverList<T>();
         private T _value;
@@ -168,8 +156,6 @@ namespace UniRx
                 if (!EqualityComparer.Equals(_value, value)) SetValueAndForceNotify(value);
             }
         }
-
-        public bool HasValue => true;
 
         public void SetValueAndForceNotify(T value)
         {
@@ -239,16 +225,7 @@ namespace UniRx
             _source = source.Subscribe(new ActionObserver<T>(Set, OnSourceError, OnSourceCompleted));
         }
 
-        public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue, bool distinctUntilChanged = true)
-        {
-            _value = initialValue;
-            _hasValue = true;
-            _distinct = distinctUntilChanged;
-            _source = source.Subscribe(new ActionObserver<T>(Set, OnSourceError, OnSourceCompleted));
-        }
-
         public T Value => _value;
-        public bool HasValue => _hasValue;
 
         private void Set(T value)
         {

@@ -33,28 +33,17 @@ namespace UniRx.Triggers
         public IObservable<Collider2D> OnTriggerExit2DAsObservable() => _exit ?? (_exit = new Subject<Collider2D>());
     }
 
-    /// <summary>On destroy: disposes what was added to it, then sends one Unit and completes.</summary>
+    /// <summary>On destroy, disposes what was added to it.</summary>
     public class ObservableDestroyTrigger : MonoBehaviour
     {
         private bool _calledDestroy;
-        private Subject<Unit> _onDestroy;
         private CompositeDisposable _disposables;
-
-        public bool IsCalledOnDestroy => _calledDestroy;
 
         private void OnDestroy()
         {
             if (_calledDestroy) return;
             _calledDestroy = true;
             _disposables?.Dispose();
-            _onDestroy?.OnNext(Unit.Default);
-            _onDestroy?.OnCompleted();
-        }
-
-        public IObservable<Unit> OnDestroyAsObservable()
-        {
-            if (this == null || _calledDestroy) return Observable.Return(Unit.Default);
-            return _onDestroy ?? (_onDestroy = new Subject<Unit>());
         }
 
         /// <summary>Disposes the item on destroy, or at once when already destroyed.</summary>
@@ -78,12 +67,6 @@ namespace UniRx.Triggers
 
         public static IObservable<Unit> UpdateAsObservable(this Component component) =>
             Gone(component) ? Observable.Empty<Unit>() : GetOrAdd<ObservableUpdateTrigger>(component.gameObject).UpdateAsObservable();
-
-        public static IObservable<Unit> OnDestroyAsObservable(this GameObject gameObject) =>
-            gameObject == null ? Observable.Return(Unit.Default) : GetOrAdd<ObservableDestroyTrigger>(gameObject).OnDestroyAsObservable();
-
-        public static IObservable<Unit> OnDestroyAsObservable(this Component component) =>
-            Gone(component) ? Observable.Return(Unit.Default) : component.gameObject.OnDestroyAsObservable();
 
         public static IObservable<Collider2D> OnTriggerEnter2DAsObservable(this Component component) =>
             Gone(component) ? Observable.Empty<Collider2D>() : GetOrAdd<ObservableTrigger2DTrigger>(component.gameObject).OnTriggerEnter2DAsObservable();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using CutTheBalloon.Event;
 using Example;
 using Xunit;
 
@@ -17,7 +19,7 @@ namespace CutTheBalloon.Tests
         protected GameTest()
         {
             Directory.CreateDirectory(DataDir);
-            Host.Reset(DataDir);
+            NewRun();
         }
 
         /// <summary>
@@ -26,6 +28,14 @@ namespace CutTheBalloon.Tests
         protected void NewRun()
         {
             Host.Reset(DataDir);
+            // A launch starts with fresh statics: the game's static event channels must not keep
+            // the receivers of earlier tests in this process.
+            foreach (var field in typeof(GameEvent).GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                var channel = field.GetValue(null);
+                var subject = channel.GetType().GetField("_subject", BindingFlags.NonPublic | BindingFlags.Instance);
+                subject.SetValue(channel, Activator.CreateInstance(subject.FieldType));
+            }
         }
 
         public void Dispose()

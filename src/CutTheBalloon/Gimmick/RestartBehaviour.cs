@@ -54,7 +54,7 @@ namespace CutTheBalloon.Gimmick
         {
             return Observable.Timer(TimeSpan.FromSeconds(7))
                 .AsUnitObservable()
-                .Concat(HUD.ShowCountDownAsObservable(count))
+                .Concat(UI.Screen.HUD.ShowCountDownAsObservable(count))
                 .DoOnCompleted(() =>
                 {
                     // Fires only when the countdown completes, never when it is disposed early.

@@ -1,5 +1,6 @@
 namespace CutTheBalloon.Scene
 {
+    using CutTheBalloon.Audio;
     using CutTheBalloon.Database;
     using CutTheBalloon.Scene.Argument;
     using CutTheBalloon.UI;

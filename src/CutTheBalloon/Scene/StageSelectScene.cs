@@ -3,6 +3,7 @@ namespace CutTheBalloon.Scene
     using CutTheBalloon.UI;
     using CutTheBalloon.Database;
     using PrimeFramework.DI;
+    using PrimeFramework.Procedure.Scene;
     using PrimeFramework.Semantic;
     using System.Linq;
     using TMPro;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CutTheBalloon.Database;
 using CutTheBalloon.Event;
-using CutTheBalloon.Utility;
 using PrimeFramework.Ads;
 using PrimeFramework.DI;
 using PrimeFramework.Event;

@@ -1,4 +1,3 @@
-using PrimeFramework.Extension;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

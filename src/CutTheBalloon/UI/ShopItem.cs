@@ -1,5 +1,4 @@
 using System;
-using PrimeFramework.Extension;
 using TMPro;
 using UniRx;
 using UnityEngine;

@@ -3,7 +3,6 @@ using CutTheBalloon.Database;
 using CutTheBalloon.Scene.Argument;
 using PrimeFramework.Audio;
 using PrimeFramework.DI;
-using PrimeFramework.Procedure.Audio.Argument;
 using PrimeFramework.Procedure.Scene;
 using PrimeFramework.Semantic;
 using UniRx;
@@ -16,7 +15,7 @@ namespace CutTheBalloon.UI
     public class StageSelectItem : SelectItemBase
     {
         [SerializeField] private TripleStars _tripleStars = null;
-        public readonly ReactiveProperty<Stage> StageProperty = new ReactiveProperty<Stage>(null);
+        public readonly ReactiveProperty<Database.Stage> StageProperty = new ReactiveProperty<Database.Stage>(null);
 
         private void Start()
         {

@@ -1,11 +1,7 @@
 using CutTheBalloon.Audio;
 using PrimeFramework.Audio;
-using PrimeFramework.Audio.Argument;
 using PrimeFramework.Audio.Config;
 using PrimeFramework.DI;
-using PrimeFramework.Effect;
-using PrimeFramework.Input.Touch;
-using PrimeFramework.Procedure.Audio.Argument;
 using System;
 using System.Collections.Generic;
 using System.Linq;

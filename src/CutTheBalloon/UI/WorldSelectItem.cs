@@ -2,7 +2,6 @@ using System.Linq;
 using PrimeFramework.Audio;
 using PrimeFramework.Audio.Config;
 using PrimeFramework.DI;
-using PrimeFramework.Procedure.Audio.Argument;
 using PrimeFramework.Procedure.Scene;
 using PrimeFramework.Semantic;
 using UniRx;

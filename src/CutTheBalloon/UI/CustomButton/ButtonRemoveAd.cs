@@ -14,7 +14,6 @@ using UnityEngine.Purchasing.Security;
 using AutoyaFramework.Purchase;
 using CutTheBalloon.UI.Screen;
 using System.Linq;
-using UnityEngine.Networking;
 using Firebase.Analytics;
 using Firebase;
 

@@ -43,7 +43,7 @@ namespace CutTheBalloon.UI.CustomButton
             var worlds = UserDatabase.Instance.Stage.World;
             var sameWorldHerePlayed = worlds.Find(w => w.Stage.Exists(s => s.StagePath == stageArgument.Stage.StagePath));
             World world;
-            Stage nextPlayStage;
+            Database.Stage nextPlayStage;
             // Stage text must be an integer; each world holds ten stages. Stage 10 goes to the
             // first stage of the next world, stage 7 goes to index 7, the eighth stage.
             if (int.Parse(stageArgument.Stage.Text) % 10 == 0)

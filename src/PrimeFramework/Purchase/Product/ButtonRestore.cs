@@ -12,7 +12,6 @@ using UnityEngine.UI;
 using UnityEngine.Purchasing.Security;
 using AutoyaFramework.Purchase;
 using CutTheBalloon.UI.Screen;
-using UnityEngine.Networking;
 using System.Linq;
 
 #endregion

@@ -107,8 +107,8 @@ namespace Example
                 back.gameObject.AddComponent<ButtonSceneReturn>().Set("_btnContents", back);
                 var world = MenuMove(MenuButton("WorldButton", root.transform, "WORLDS").gameObject.AddComponent<ButtonSceneMove>(), Scenes.CutTheBalloon_Scenes_WorldSelect);
                 var settings = MenuMove(MenuButton("SettingsButton", root.transform, "SETTINGS").gameObject.AddComponent<ButtonSceneMove>(), Scenes.CutTheBalloon_Scenes_Settings);
-                // The stage's hint button (ButtonHint) goes on this place when the Gameplay part lands.
                 var hint = MenuButton("HintButton", root.transform, "HINT");
+                GameplayHint(hint);
                 var slices = Build.Object("SlicesCounter", root.transform, typeof(RectTransform));
                 slices.AddComponent<SlicesCounter>()
                     .Set("_imgIcon", Build.Add<Image>("KnifeIcon", slices.transform))

@@ -24,7 +24,7 @@ namespace Example
         private static void RegisterStage()
         {
             // The cut controller GameSetting spawns on each navigation; the Gameplay part fills it.
-            var cutController = Build.Prefab("Prefabs/CutController", root => { });
+            var cutController = Build.Prefab("Prefabs/CutController", GameplayCutController);
 
             StageScene(SceneInfo.SceneName(Scenes.CutTheBalloon_Scenes_Main), root =>
             {
@@ -35,6 +35,7 @@ namespace Example
                 }
 
                 Part<GameSetting>("GameSetting", root.transform).Set("_cutControllerPrefab", cutController);
+                GameplayMain(root);
             });
 
             StageScene(SceneInfo.SceneName(Scenes.CutTheBalloon_Scenes_Result), ResultLayout);
@@ -66,6 +67,7 @@ namespace Example
 
             // The character beside the cup; the Gameplay part gives it the Dog's looks and reactions.
             Build.Object("Dog", root.transform).AddComponent<ActorBase>().transform.position = new Vector3(0f, -7.5f);
+            GameplayStage(root);
         }
 
         /// <summary>

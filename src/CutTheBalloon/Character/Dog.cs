@@ -1,5 +1,5 @@
 using CutTheBalloon.Audio;
-using CutTheBalloon.Event.GameEvent;
+using static CutTheBalloon.Event.GameEvent;
 using PrimeFramework.Audio;
 using PrimeFramework.Audio.Config;
 using PrimeFramework.DI;

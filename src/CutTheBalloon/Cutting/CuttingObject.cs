@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UniRx.Triggers;
-using Unity;
 using UnityEngine;
 
 namespace CutTheBalloon.Cutting

@@ -16,7 +16,7 @@ namespace CutTheBalloon.Edit
         public const int SSWidth = 320;
         public const int SSHeight = 568;
 
-        public static IObservable<Sprite> LoadScreenshotAsObservable(Stage stage)
+        public static IObservable<Sprite> LoadScreenshotAsObservable(Database.Stage stage)
 		{
             var isEditEnable = true;
             return isEditEnable
@@ -24,7 +24,7 @@ namespace CutTheBalloon.Edit
                 : LoadDefaultGameScreenshotAsObservable(stage);
         }
 		
-		private static IObservable<Sprite> LoadPlayerGameScreenshotAsObservable(Stage stage)
+		private static IObservable<Sprite> LoadPlayerGameScreenshotAsObservable(Database.Stage stage)
         {
             // The file is named after stage Text, so stages sharing Text share one file.
             var filePath = Path.Combine(Application.persistentDataPath, $"{stage.Text}.png");
@@ -50,7 +50,7 @@ namespace CutTheBalloon.Edit
             return Observable.Return(sprite);
         }
 
-        private static IObservable<Sprite> LoadDefaultGameScreenshotAsObservable(Stage stage)
+        private static IObservable<Sprite> LoadDefaultGameScreenshotAsObservable(Database.Stage stage)
         {
             // The fallback is the stage icon loaded from Resources.
             return Resources
@@ -63,7 +63,7 @@ namespace CutTheBalloon.Edit
         /// <summary>
         /// Outside gameplay nothing is saved, and the observable completes without a value.
         /// </summary>
-        public static IObservable<Texture2D> SaveScreenshotAsObservable(Stage stage, bool isGamePlay)
+        public static IObservable<Texture2D> SaveScreenshotAsObservable(Database.Stage stage, bool isGamePlay)
         {
                 if (isGamePlay)
                 {
@@ -73,7 +73,7 @@ namespace CutTheBalloon.Edit
                 return Observable.Empty<Texture2D>();
         }
         
-        private static IObservable<Texture2D> SaveGameScreenshotAsObservable(Stage stage)
+        private static IObservable<Texture2D> SaveGameScreenshotAsObservable(Database.Stage stage)
         {
 			return Observable
 				.Create<Texture2D>(observer =>

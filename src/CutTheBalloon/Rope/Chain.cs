@@ -1,3 +1,4 @@
+using CutTheBalloon.Util;
 using UniRx;
 using UnityEngine;
 

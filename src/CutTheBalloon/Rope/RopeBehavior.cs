@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CutTheBalloon.Util;
 using PrimeFramework.Extensions;
 using PrimeFramework.Utilities.Extends;
 using UnityEngine;

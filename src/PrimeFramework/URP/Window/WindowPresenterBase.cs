@@ -10,12 +10,11 @@ namespace PrimeFramework.URP.Window
     /// A window: opened by the Ui manager, it holds screens opened from prefabs; closing
     /// destroys it with its screens.
     /// </summary>
-    public class WindowPresenterBase : MonoBehaviour
+    public class WindowPresenterBase : ClosablePresenter
     {
         private readonly List<ScreenPresenterBase> _screens = new List<ScreenPresenterBase>();
         private readonly Subject<Unit> _opened = new Subject<Unit>();
-        private readonly Subject<Unit> _closed = new Subject<Unit>();
-        private bool _isOpening, _isOpened, _isClosing, _isDestroyed;
+        private bool _isOpening, _isOpened;
 
         public WindowEvent WindowEvent { get; } = new WindowEvent();
 
@@ -53,22 +52,6 @@ namespace PrimeFramework.URP.Window
                     return screen;
                 });
 
-        /// <summary>
-        /// Cold: on subscribe the window closes (is destroyed with its screens); emits once and
-        /// completes when it is gone.
-        /// </summary>
-        public IObservable<Unit> CloseAsObservable() => Observable.Defer(() =>
-        {
-            if (_isDestroyed) return Observable.ReturnUnit();
-            if (!_isClosing)
-            {
-                _isClosing = true;
-                Destroy(gameObject);
-            }
-
-            return _closed.Take(1);
-        });
-
         internal void AddScreen(ScreenPresenterBase screen)
         {
             if (!_screens.Contains(screen)) _screens.Add(screen);
@@ -76,15 +59,8 @@ namespace PrimeFramework.URP.Window
 
         internal void RemoveScreen(ScreenPresenterBase screen)
         {
-            if (!_screens.Remove(screen) || _screens.Count > 0 || _isClosing || _isDestroyed) return;
+            if (!_screens.Remove(screen) || _screens.Count > 0 || IsClosing || IsDestroyed) return;
             WindowEvent.WindowTrigger.OnScreenAllDestroyed.Publish(Unit.Default);
-        }
-
-        protected virtual void OnDestroy()
-        {
-            _isDestroyed = true;
-            _closed.OnNext(Unit.Default);
-            _closed.OnCompleted();
         }
     }
 }

@@ -79,12 +79,17 @@ namespace CutTheBalloon.Tests
         {
             Host.Start(DataDir);
             Score(1, 3);
+            // A stage list whose third world is enabled: it is listed, but locked and greyed.
+            typeof(World).GetField("_isEnable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(UserDatabase.Instance.Stage.World[2], true);
             Click("WorldSelectButton");
 
             Assert.Equal("WorldSelect", ActiveScene);
             Assert.Equal(new[] { "World1", "World2" }, Buttons("WorldSelect"));
             Assert.Equal("3 / 30", Text("World1/StarCount"));
             Assert.Equal("0 / 30", Text("World2/StarCount"));
+            Assert.Equal("0 / 30", Text("World3/StarCount"));
+            Assert.Contains(Find("World3").GetComponentsInChildren<Image>(), image => image.color == Color.gray);
 
             Click("World2");
             Assert.Equal("StageSelect", ActiveScene);

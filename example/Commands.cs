@@ -58,11 +58,9 @@ namespace Example
         /// </summary>
         public static IEnumerable<GameObject> Live()
         {
-            var scenes = Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt).ToList();
-            var roots = scenes.SelectMany(s => s.GetRootGameObjects()).ToList();
-            var kept = roots.FirstOrDefault(r => r.scene.name == "DontDestroyOnLoad");
-            if (kept != null) roots.AddRange(kept.scene.GetRootGameObjects().Except(roots));
-            return roots.SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject);
+            return Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt)
+                .SelectMany(s => s.GetRootGameObjects())
+                .SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject);
         }
 
         private static string Press<T>(string name, Func<T, bool> press) where T : Component

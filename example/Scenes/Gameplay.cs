@@ -6,7 +6,6 @@ using CutTheBalloon.Gimmick;
 using CutTheBalloon.Hint;
 using CutTheBalloon.Rope;
 using CutTheBalloon.UI.CustomButton;
-using PrimeFramework.Actor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,7 +61,6 @@ namespace Example
             balloon.AddComponent<Balloon>().Set("_breakFx", GameplaySpark());
 
             var dog = root.transform.Find("Dog").gameObject;
-            UnityEngine.Object.DestroyImmediate(dog.GetComponent<ActorBase>());
             var paper = GameplayAsset("Prefabs/Paper", p => p.AddComponent<SpriteRenderer>());
             dog.AddComponent<Dog>()
                 .Set("_faceAnimator", Build.Object("Face", dog.transform, typeof(Animator)).GetComponent<Animator>())

@@ -6,7 +6,6 @@ using CutTheBalloon.Stage;
 using CutTheBalloon.Stage.Rule;
 using CutTheBalloon.UI;
 using CutTheBalloon.UI.CustomButton;
-using PrimeFramework.Actor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -65,8 +64,8 @@ namespace Example
             cup.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
             cup.transform.position = new Vector3(0f, -6f);
 
-            // The character beside the cup; the Gameplay part gives it the Dog's looks and reactions.
-            Build.Object("Dog", root.transform).AddComponent<ActorBase>().transform.position = new Vector3(0f, -7.5f);
+            // The character beside the cup; the Gameplay part makes it the Dog.
+            Build.Object("Dog", root.transform).transform.position = new Vector3(0f, -7.5f);
             GameplayStage(root);
         }
 

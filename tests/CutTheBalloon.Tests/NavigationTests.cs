@@ -125,6 +125,20 @@ namespace CutTheBalloon.Tests
         }
 
         [Fact]
+        public void LeavingAStageMidPlayLeavesTheMachineStillAndHomeWorking()
+        {
+            Host.Start(DataDir);
+            Commands.Run("click PlayButton");
+            Host.Wait(2f);
+            Assert.Equal("HomeButton pressed", Commands.Run("click HomeButton"));
+            Host.Wait(3f);
+
+            Assert.Equal("WorldSelectButton pressed", Commands.Run("click WorldSelectButton"));
+            Host.Wait(2f);
+            Assert.Equal("WorldSelect", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void SequencesWaitForAllReceiversAndEndOnCancelAndALockedMachineIgnoresChanges()
         {
             var notes = new List<string>();

@@ -124,14 +124,10 @@ namespace CutTheBalloon.Stage
                     // type throws here.
                     var shouldChangeState = SceneInfo.StageNames.Contains(((INavigationArgumentScene)state).AfterScene);
 
-                    if (shouldChangeState)
-                    {
-                        // CanChangeState is only ever set to true here and never reset in this
-                        // class.
-                        _tfsm.CanChangeState = true;
-                    }
+                    // The machine moves only after a stage navigation; any other locks it.
+                    _tfsm.CanChangeState = shouldChangeState;
 
-                    // Every navigation, stage or not, restarts the sequence from Start.
+                    // Every navigation asks for Start; only a stage navigation enters it.
                     _tfsm.ChangeState(GameEnum.Start, null, o => o);
             }).AddTo(this);
         }

@@ -59,6 +59,16 @@ namespace CutTheBalloon.Tests
         }
 
         [Fact]
+        public void AdMobLoadsItsNextInterstitialWhenOneCloses()
+        {
+            var ads = LoadedAds();
+            Weigh(ads, 0, 100);
+            Run(ads.ShowInterstitialAsObservable());
+            Assert.Equal(1, Run(ads.ShowInterstitialAsObservable()).count);
+            Assert.Equal(new[] { "interstitial", "interstitial" }, GoogleMobileAds.Api.MobileAds.Shown);
+        }
+
+        [Fact]
         public void NoReadyNetworkIsNotDistributable()
         {
             AppLovin.FailLoads = true;

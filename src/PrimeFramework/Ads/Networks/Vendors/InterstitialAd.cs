@@ -65,6 +65,7 @@ namespace PrimeFramework.Ads.Networks.Vendors
         protected override void HandleOnAdClosed(object sender, EventArgs args)
         {
             base.HandleOnAdClosed(sender, args);
+            Request();
 
             // Completion is pushed to the next frame on the main thread, so subscribers run on
             // Unity's main thread rather than inside the SDK callback.

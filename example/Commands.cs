@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using CutTheBalloon.Rope;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -40,9 +41,11 @@ namespace Example
                     Pointer(to, false);
                     return "ok";
                 case "move":
-                    var target = Live().FirstOrDefault(g => g.name == words[1]);
-                    if (target == null) return $"no {words[1]}";
-                    target.transform.position = new Vector3(F(2), F(3), target.transform.position.z);
+                    // The name may hold spaces (a link such as "RopeLink 3"): the last two words are X and Y.
+                    var name = string.Join(" ", words.Skip(1).Take(words.Length - 3));
+                    var target = Live().FirstOrDefault(g => g.name == name);
+                    if (target == null) return $"no {name}";
+                    target.transform.position = new Vector3(F(words.Length - 2), F(words.Length - 1), target.transform.position.z);
                     Host.Wait(Host.FrameTime);
                     return "ok";
                 case "wait":
@@ -72,9 +75,13 @@ namespace Example
             return pressed ? $"{name} pressed" : $"{name} does not take the press";
         }
 
+        /// <summary>
+        /// Presses as a phone's touch does: one touch, and the mouse button 0 it simulates.
+        /// </summary>
         private static void Pointer(Vector3 screenPoint, bool down)
         {
             Input.SetMouse(screenPoint, down);
+            Input.SetTouches(down ? new[] { new Touch { position = screenPoint } } : new Touch[0]);
             Host.Wait(Host.FrameTime);
         }
 
@@ -92,6 +99,11 @@ namespace Example
                 if (toggle != null) parts.Add(toggle.isOn ? "[on]" : "[off]");
                 var button = go.GetComponent<Button>();
                 if (button != null && button.CanClick()) parts.Add("[button]");
+                // Gimmick states no other command shows: a dryer's wind, a breakable link's hold.
+                var effector = go.GetComponent<AreaEffector2D>();
+                if (effector != null) parts.Add(effector.enabled ? "[on]" : "[off]");
+                var link = go.GetComponent<Breakable>() ? go.GetComponent<HingeJoint2D>() : null;
+                if (link != null) parts.Add(link.enabled ? "[on]" : "[off]");
                 if (go.GetComponents<MonoBehaviour>().Any(c => c.GetType().Name.EndsWith("Window"))) parts.Add("[window]");
                 if (parts.Count > 0) text.AppendLine($"  {go.scene.name}: {go.name} {string.Join(" ", parts)}");
             }

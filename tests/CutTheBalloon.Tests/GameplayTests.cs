@@ -3,18 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using CutTheBalloon.Cutting;
 using CutTheBalloon.Database;
 using CutTheBalloon.Edit;
 using CutTheBalloon.Event;
-using CutTheBalloon.Gimmick;
 using CutTheBalloon.Rope;
 using CutTheBalloon.Scene.Argument;
 using CutTheBalloon.Util;
 using Example;
 using PrimeFramework.Audio;
 using PrimeFramework.DI;
-using PrimeFramework.Gesture;
 using PrimeFramework.Procedure.Scene;
 using TMPro;
 using UniRx;
@@ -25,7 +22,8 @@ using Xunit;
 namespace CutTheBalloon.Tests
 {
     /// <summary>
-    /// Gameplay on the host's stage: pin (0,9) and balloon (4,8) roped to the candy (0,5), hint lines across both ropes.
+    /// Gameplay on the host's stage: pin (0,9) and balloon (4,8) roped to the candy (0,5), hint lines across both ropes;
+    /// stages 2 to 7 add one gimmick each.
     /// </summary>
     public class GameplayTests : GameTest
     {
@@ -45,6 +43,14 @@ namespace CutTheBalloon.Tests
         {
             Host.Start(DataDir);
             Run("click PlayButton", 2f);
+        }
+
+        /// <summary>Opens a stage as its stage-select item does.</summary>
+        private static void Open(int number, float wait = 2f)
+        {
+            var stage = StageOf(number);
+            Container.BindToManager<SceneFlow>().NavigationService.Navigator.MoveNavigate.NavigateAsyncAsObservable(stage.StagePath, new StageArgument(stage, stage.IsFreeHint)).Subscribe();
+            Host.Wait(wait);
         }
 
         private static void Run(string command, float wait = 0f)
@@ -173,61 +179,65 @@ namespace CutTheBalloon.Tests
         }
 
         [Fact]
-        public void DryerBlowsWhilePressedJerkyGoesOnTheCandyAndADraggedTackFollows()
+        public void Stage2sDryerBlowsWhilePressedStage3sJerkyGoesOnTheCandyAndStage6sTackFollowsASwipe()
         {
-            PlayStage1();
-            var dryer = Lay("Dryer", -3f, -2f, typeof(BoxCollider2D), typeof(TouchUnit));
-            var wind = dryer.AddComponent<AreaEffector2D>();
-            Gimmick<Dryer>(dryer, ("_touchUnit", dryer.GetComponent<TouchUnit>()), ("_areaEffector2D", wind));
-            Lay("Jerky", 2f, 0f, typeof(Jerky), typeof(CircleCollider2D)).GetComponent<Collider2D>().isTrigger = true;
-            var tack = Lay("Tack", 2f, -3f, typeof(CircleCollider2D));
-            tack.tag = "tack";
-            var drag = Lay("Drag", 0f, 0f, typeof(Drag)).GetComponent<Drag>();
-            (drag.ForTouchScreen, drag.LayerMask) = (true, ~0);
-            Host.Wait(0.1f);
-
+            Host.Start(DataDir);
+            Open(2);
+            var wind = Find("Dryer").GetComponent<AreaEffector2D>();
             Assert.False(wind.enabled);
-            Hold(3f, -2f, true);
+            Hold(-1f, -2f, true);
             Assert.False(wind.enabled);
-            Hold(3f, -2f, false);
+            Hold(-1f, -2f, false);
             Hold(-3f, -2f, true);
             Hold(0f, 0f, true);
             Assert.True(wind.enabled);
             Hold(0f, 0f, false);
             Assert.False(wind.enabled);
 
-            Run("move Candy 2 1.5");
+            Open(3);
+            Run("move Candy 0 1.5");
             Assert.NotNull(Find("Jerky"));
-            Run("move Candy 2 0.8");
+            Run("move Candy 0.5 0.8");
             Assert.Null(Find("Jerky"));
 
-            // Touches, a lift, a touch off the tack: it follows the first press only.
-            foreach (var (x, y, tackX, tackY) in new[] { (2f, -3f, 2f, -3f), (4f, -1f, 4f, -1f), (3f, 2f, 3f, 2f), (0f, 0f, 3f, 2f), (1f, 1f, 3f, 2f) })
-            {
-                Input.SetTouches(x == 0f ? new Touch[0] : new[] { new Touch { position = ScreenAt(x, y) } });
-                Host.Wait(Host.FrameTime);
-                Assert.Equal(0f, Vector3.Distance(new Vector3(tackX, tackY, -1f), tack.transform.position), 3);
-            }
+            // A swipe from the tack takes it along; one that starts off it leaves it.
+            Open(6);
+            var tack = Find("Tack").transform;
+            Run($"swipe {At(-3f, 0f)} {At(-2f, -4f)}");
+            Assert.Equal(0f, Vector3.Distance(new Vector3(-2f, -4f, -1f), tack.position), 3);
+            Run($"swipe {At(0f, -4f)} {At(2f, -2f)}");
+            Assert.Equal(0f, Vector3.Distance(new Vector3(-2f, -4f, -1f), tack.position), 3);
         }
 
         [Fact]
-        public void LinksBreakPastTheirAngleOrDistanceAndGeneratedRopesTieTheTopTaggedBodyInReach()
+        public void Stage5sLinksBreakPastTheirDistanceOrAngleButNotInTheirFirstSecond()
         {
-            PlayStage1();
+            Host.Start(DataDir);
+            Open(5, 0f);
+            while (!Find("RopeLink 7")) Host.Wait(Host.FrameTime);
             var pin = Links.Take(8).ToArray();
-            pin[3].AddComponent<Breakable>();
-            pin[5].AddComponent<Breakable>();
-            pin[3].transform.rotation = Quaternion.Euler(0f, 0f, 40f);
-            pin[5].transform.position += new Vector3(1.5f, 0f);
-            Host.Wait(0.9f);
+            Run("move RopeLink 3 1.5 7.25", 0.9f);
             Assert.All(pin, l => Assert.True(l.GetComponent<Joint2D>().enabled));
             Host.Wait(0.2f);
-            Assert.Equal(new[] { true, false, true, false }, pin.Skip(2).Take(4).Select(l => l.GetComponent<HingeJoint2D>().enabled));
-            Assert.True(pin[3].GetComponent<Collider2D>().isTrigger && !pin[5].GetComponent<Renderer>().enabled);
-            Assert.Equal(2, Sounds.Count(s => s == "ChainBreake"));
-            Assert.Equal(new[] { 3, 2, 3 }, pin[0].transform.parent.GetComponent<UseLineRenderer>().Lines.Select(l => l.positionCount));
+            pin[6].transform.rotation = Quaternion.Euler(0f, 0f, 40f);
+            Host.Wait(0.1f);
 
-            // A wall parts the first holder from the candy; a tagged bit of it (not it) is in the second's reach.
+            Assert.Equal(new[] { true, true, true, false, false, true, false, false }, pin.Select(l => l.GetComponent<HingeJoint2D>().enabled));
+            Assert.True(pin[3].GetComponent<Collider2D>().isTrigger && !pin[6].GetComponent<Renderer>().enabled);
+            Assert.All(Links.Skip(8), l => Assert.True(l.GetComponent<HingeJoint2D>().enabled));
+            Assert.Equal(4, Sounds.Count(s => s == "ChainBreake"));
+            Assert.Equal(new[] { 3, 1, 2, 1, 1 }, pin[0].transform.parent.GetComponent<UseLineRenderer>().Lines.Select(l => l.positionCount));
+        }
+
+        [Fact]
+        public void Stage4TiesARopeToTheCandyInReachOfTheTopTaggedBodyPastNoWall()
+        {
+            Host.Start(DataDir);
+            Open(4);
+            var tied = Find("RopePoint").GetComponent<GenerateRope>();
+            Assert.Empty(Links);
+
+            // A wall parts a second point from the candy; a tagged bit of it (not it) is in a third's reach.
             var wall = Lay("Wall", 1.5f, 5f, typeof(BoxCollider2D));
             var link = Resources.Load<GameObject>("Prefabs/RopeLink");
             Point walled = new Point { ChainPrefab = link }, reach = new Point { ChainPrefab = link };
@@ -242,29 +252,25 @@ namespace CutTheBalloon.Tests
             Host.Wait(0.1f);
             Assert.Equal("Candy", walled.ConnectPoint.name);
             Assert.Single(rope.ChainHolder);
+            Assert.Empty(tied.ChainHolder);
+
+            Run("move Candy 0 6.5", 0.1f);
+            var cut = new List<GameObject>();
+            GameEvent.RopeCut.ReceiveAsObservable.Subscribe(a => cut.Add(a.Value));
+            Run($"swipe {At(-2f, 7.6f)} {At(2f, 7.6f)}", 0.2f);
+            Assert.Equal(tied.ChainHolder.Single().ChainList[2].gameObject, cut.Single());
         }
 
         [Fact]
-        public void ACutterCutsACuttableAndKeepsOnlyThePiecesOutsideItsPentagon()
+        public void Stage7sBoardIsCutByATapAndKeepsOnlyThePiecesOutsideTheCuttersPentagon()
         {
-            PlayStage1();
-            GameObject cutter;
-            using (new PrefabScope())
-            {
-                cutter = new GameObject("Cutter", typeof(PolygonCollider2D));
-                var strip = cutter.GetComponent<PolygonCollider2D>();
-                strip.isTrigger = true;
-                strip.points = new[] { new Vector2(-0.1f, -3f), new Vector2(0.1f, -3f), new Vector2(0.1f, 3f), new Vector2(-0.1f, 3f) };
-                Gimmick<CuttingObject>(cutter, ("_polygonCollider2D", strip));
-            }
-
-            Gimmick<CuttingManager>(Lay("Cutting", 0f, 0f), ("_cuttingPrefab", cutter));
-            var board = Lay("Board", 2f, -3f, typeof(BoxCollider2D), typeof(Slicer2D));
-            board.tag = "CuttableObject";
-            board.GetComponent<BoxCollider2D>().size = new Vector2(6f, 1f);
-            Host.Wait(0.1f);
-            Run($"tap {At(4f, -3f)}", 0.1f);
-            Assert.Equal(4.9, Slicer2D.GetList().Single(s => s.name == "Board").GetPolygon().GetArea(), 3);
+            Host.Start(DataDir);
+            Open(7);
+            double[] Boards() => Slicer2D.GetList().Where(s => s.name == "Board").Select(s => Math.Round(s.GetPolygon().GetArea(), 3)).OrderBy(a => a).ToArray();
+            Run($"tap {At(0f, -2f)}", 0.1f);
+            Assert.Equal(new[] { 3.9, 3.9 }, Boards());
+            Run($"tap {At(-3.5f, -2f)}", 0.1f);
+            Assert.Equal(new[] { 3.3, 3.9 }, Boards());
             Assert.Equal(18, Slicer2D.GetList().Count(s => s.name.StartsWith("RopeLink")));
         }
 

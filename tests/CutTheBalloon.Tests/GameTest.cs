@@ -1,8 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using CutTheBalloon.Database;
 using CutTheBalloon.Event;
+using CutTheBalloon.Scene.Argument;
 using Example;
+using PrimeFramework.DI;
+using PrimeFramework.Procedure.Scene;
+using UniRx;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,6 +42,17 @@ namespace CutTheBalloon.Tests
                 var subject = channel.GetType().GetField("_subject", BindingFlags.NonPublic | BindingFlags.Instance);
                 subject.SetValue(channel, Activator.CreateInstance(subject.FieldType));
             }
+        }
+
+        /// <summary>The stage whose label is number.</summary>
+        protected static Database.Stage StageOf(int number) => UserDatabase.Instance.Stage.World.SelectMany(w => w.Stage).First(s => s.Text == number.ToString());
+
+        /// <summary>Opens a stage as its stage-select item does.</summary>
+        protected static void Play(int number, float wait = 2f)
+        {
+            var stage = StageOf(number);
+            Container.BindToManager<SceneFlow>().NavigationService.Navigator.MoveNavigate.NavigateAsyncAsObservable(stage.StagePath, new StageArgument(stage, stage.IsFreeHint)).Subscribe();
+            Host.Wait(wait);
         }
 
         public void Dispose()

@@ -31,7 +31,6 @@ namespace CutTheBalloon.Tests
         private static GameObject[] Links => Commands.Live().Where(g => g.name.StartsWith("RopeLink")).ToArray();
         private static string Knives => Find("KnifeCount").GetComponent<TMP_Text>().text;
         private static List<string> Sounds => Container.BindToManager<Sound>().GetComponents<AudioSource>().SelectMany(s => s.OneShots).Select(c => c.name).ToList();
-        private static Database.Stage StageOf(int number) => UserDatabase.Instance.Stage.World.SelectMany(w => w.Stage).First(s => s.Text == number.ToString());
 
         private static Vector3 ScreenAt(float x, float y) => Camera.main.WorldToScreenPoint(new Vector3(x, y));
 
@@ -43,14 +42,6 @@ namespace CutTheBalloon.Tests
         {
             Host.Start(DataDir);
             Run("click PlayButton", 2f);
-        }
-
-        /// <summary>Opens a stage as its stage-select item does.</summary>
-        private static void Open(int number, float wait = 2f)
-        {
-            var stage = StageOf(number);
-            Container.BindToManager<SceneFlow>().NavigationService.Navigator.MoveNavigate.NavigateAsyncAsObservable(stage.StagePath, new StageArgument(stage, stage.IsFreeHint)).Subscribe();
-            Host.Wait(wait);
         }
 
         private static void Run(string command, float wait = 0f)
@@ -182,7 +173,7 @@ namespace CutTheBalloon.Tests
         public void Stage2sDryerBlowsWhilePressedStage3sJerkyGoesOnTheCandyAndStage6sTackFollowsASwipe()
         {
             Host.Start(DataDir);
-            Open(2);
+            Play(2);
             var wind = Find("Dryer").GetComponent<AreaEffector2D>();
             Assert.False(wind.enabled);
             Hold(-1f, -2f, true);
@@ -194,14 +185,14 @@ namespace CutTheBalloon.Tests
             Hold(0f, 0f, false);
             Assert.False(wind.enabled);
 
-            Open(3);
+            Play(3);
             Run("move Candy 0 1.5");
             Assert.NotNull(Find("Jerky"));
             Run("move Candy 0.5 0.8");
             Assert.Null(Find("Jerky"));
 
             // A swipe from the tack takes it along; one that starts off it leaves it.
-            Open(6);
+            Play(6);
             var tack = Find("Tack").transform;
             Run($"swipe {At(-3f, 0f)} {At(-2f, -4f)}");
             Assert.Equal(0f, Vector3.Distance(new Vector3(-2f, -4f, -1f), tack.position), 3);
@@ -213,7 +204,7 @@ namespace CutTheBalloon.Tests
         public void Stage5sLinksBreakPastTheirDistanceOrAngleButNotInTheirFirstSecond()
         {
             Host.Start(DataDir);
-            Open(5, 0f);
+            Play(5, 0f);
             while (!Find("RopeLink 7")) Host.Wait(Host.FrameTime);
             var pin = Links.Take(8).ToArray();
             Run("move RopeLink 3 1.5 7.25", 0.9f);
@@ -233,7 +224,7 @@ namespace CutTheBalloon.Tests
         public void Stage4TiesARopeToTheCandyInReachOfTheTopTaggedBodyPastNoWall()
         {
             Host.Start(DataDir);
-            Open(4);
+            Play(4);
             var tied = Find("RopePoint").GetComponent<GenerateRope>();
             Assert.Empty(Links);
 
@@ -265,7 +256,7 @@ namespace CutTheBalloon.Tests
         public void Stage7sBoardIsCutByATapAndKeepsOnlyThePiecesOutsideTheCuttersPentagon()
         {
             Host.Start(DataDir);
-            Open(7);
+            Play(7);
             double[] Boards() => Slicer2D.GetList().Where(s => s.name == "Board").Select(s => Math.Round(s.GetPolygon().GetArea(), 3)).OrderBy(a => a).ToArray();
             Run($"tap {At(0f, -2f)}", 0.1f);
             Assert.Equal(new[] { 3.9, 3.9 }, Boards());

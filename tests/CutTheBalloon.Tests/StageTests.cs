@@ -41,17 +41,8 @@ namespace CutTheBalloon.Tests
         private static string ActiveScene => SceneManager.GetActiveScene().name;
         private static GameObject Find(string name) => Commands.Live().FirstOrDefault(g => g.name == name);
         private static string Text(string name) => Find(name).GetComponentInChildren<TMP_Text>().text;
-        private static Database.Stage StageOf(int number) => UserDatabase.Instance.Stage.World.SelectMany(w => w.Stage).First(s => s.Text == number.ToString());
         private static int? Score(int number) => UserDatabase.Instance.StageRecord.StageData.FindScore(StageOf(number))?.Score;
         private static int Interstitials => GoogleMobileAds.Api.MobileAds.Shown.Concat(AppLovin.Shown).Count(s => s == "interstitial");
-
-        /// <summary>Opens a stage as its stage-select item does.</summary>
-        private static void Play(int number)
-        {
-            var stage = StageOf(number);
-            Flow.Navigator.MoveNavigate.NavigateAsyncAsObservable(stage.StagePath, new StageArgument(stage, stage.IsFreeHint)).Subscribe();
-            Host.Wait(2f);
-        }
 
         private static void Cut(int times)
         {

@@ -63,6 +63,7 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         protected bool Loaded, Destroyed;
+        protected string UnitId;
 
         public bool IsLoaded() { return Loaded && !Destroyed; }
 
@@ -71,6 +72,7 @@ namespace GoogleMobileAds.Api
         protected void Load(Action onLoaded = null)
         {
             Loaded = false;
+            Debug.Log("[Ads] AdMob loads unit " + UnitId);
             Later.Frames(1, () =>
             {
                 if (Destroyed) return;
@@ -105,7 +107,7 @@ namespace GoogleMobileAds.Api
     /// <summary>A banner shows itself once loaded until hidden.</summary>
     public class BannerView : AdBase
     {
-        public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position) { UnitId = adUnitId; }
 
         public bool IsShowing { get; private set; }
 
@@ -116,7 +118,7 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd : AdBase
     {
-        public InterstitialAd(string adUnitId) { }
+        public InterstitialAd(string adUnitId) { UnitId = adUnitId; }
 
         public void LoadAd(AdRequest request) { Load(); }
 
@@ -140,7 +142,7 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance { get { return _instance ?? (_instance = new RewardBasedVideoAd()); } }
 
-        public void LoadAd(AdRequest request, string adUnitId) { Load(); }
+        public void LoadAd(AdRequest request, string adUnitId) { UnitId = adUnitId; Load(); }
 
         public void Show()
         {

@@ -69,6 +69,28 @@ namespace CutTheBalloon.Tests
         }
 
         [Fact]
+        public void AdMobLoadsTheUnitsOfTheDevicesPlatform()
+        {
+            var loads = new List<string>();
+            Action<LogType, string> record = (_, message) => { if (message.StartsWith("[Ads] AdMob loads unit")) loads.Add(message); };
+            Debug.Logged += record;
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            try
+            {
+                var ads = LoadedAds();
+                Weigh(ads, 0, 100);
+                Run(ads.ShowBannerAsObservable(true));
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.Android;
+                Debug.Logged -= record;
+            }
+            Assert.Equal(3, loads.Count);
+            Assert.All(loads, load => Assert.Contains("_IOS_", load));
+        }
+
+        [Fact]
         public void NoReadyNetworkIsNotDistributable()
         {
             AppLovin.FailLoads = true;
@@ -96,6 +118,20 @@ namespace CutTheBalloon.Tests
             var (count, error) = Run(ads.ShowRewardMovieAsObservable());
             Assert.Null(error);
             Assert.Equal(1, count);
+        }
+
+        [Fact]
+        public void AnAppLovinVideoClosedWithoutApprovalFailsAfterAnApprovedOne()
+        {
+            GoogleMobileAds.Api.MobileAds.FailLoads = true;
+            var ads = LoadedAds();
+            Assert.Equal(1, Run(ads.ShowRewardMovieAsObservable()).count);
+
+            var result = (count: 0, error: (Exception)null);
+            ads.ShowRewardMovieAsObservable().Subscribe(_ => result.count++, e => result.error = e);
+            UnityEngine.Object.FindObjectOfType<PrimeFramework.Ads.Networks.Vendors.AppLovinAd>().SendMessage("onAppLovinEventReceived", "HIDDENREWARDED");
+            Assert.Equal(0, result.count);
+            Assert.Equal("HIDDENREWARDED", result.error.Message);
         }
 
         [Fact]

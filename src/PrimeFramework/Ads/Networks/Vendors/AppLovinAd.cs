@@ -172,6 +172,7 @@ namespace PrimeFramework.Ads.Networks.Vendors
                     {
                         _showRewardMovieRequest?.OnError(new Exception(ev));
                     }
+                    _isRewardVideoProvide = false;
                     break;
                 case "REWARDAPPROVED":
                     _isRewardVideoProvide = true;
@@ -180,8 +181,8 @@ namespace PrimeFramework.Ads.Networks.Vendors
                 case "REWARDREJECTED":
                 case "REWARDTIMEOUT":
                 case "LOADREWARDEDFAILED":
-                    // The flag is cleared here, but a successful HIDDENREWARDED leaves it set, so
-                    // an earlier approval can carry over to the next video.
+                    // The flag is cleared here and on HIDDENREWARDED, so no approval carries
+                    // over to the next video.
                     _isRewardVideoProvide = false;
                     _showRewardMovieRequest?.OnError(new Exception(ev));
                     break;

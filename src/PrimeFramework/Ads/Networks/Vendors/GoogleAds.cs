@@ -24,6 +24,11 @@ namespace PrimeFramework.Ads.Networks.Vendors
 
         public virtual bool IsLoaded { get; private set; }
 
+        /// <summary>
+        /// The unit ID for the platform the app runs on.
+        /// </summary>
+        protected string UnitAdId => Application.platform == RuntimePlatform.IPhonePlayer ? UnitAdIdiOS : UnitAdIdAndroid;
+
         public virtual void Request()
         {
             // The loaded flag is reset so CanShow reads false until the new load reports success.
@@ -79,8 +84,7 @@ namespace PrimeFramework.Ads.Networks.Vendors
             // The previous view is destroyed before a new one is built, so only one banner view
             // exists at a time.
             _bannerView?.Destroy();
-            // The Android unit ID is used on every platform.
-            _bannerView = new BannerView(UnitAdIdAndroid, AdSize.SmartBanner, AdPosition.Bottom);
+            _bannerView = new BannerView(UnitAdId, AdSize.SmartBanner, AdPosition.Bottom);
             _bannerView.OnAdLoaded += HandleOnAdLoaded;
             _bannerView.OnAdFailedToLoad += HandleOnAdFailedToLoad;
             _bannerView.OnAdOpening += HandleOnAdOpened;

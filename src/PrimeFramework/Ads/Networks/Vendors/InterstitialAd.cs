@@ -37,7 +37,7 @@ namespace PrimeFramework.Ads.Networks.Vendors
             _interstitial = null;
 
             // 広告自体のインスタンスを作成します.
-            _interstitial = new GoogleMobileAds.Api.InterstitialAd(UnitAdIdAndroid);
+            _interstitial = new GoogleMobileAds.Api.InterstitialAd(UnitAdId);
 
             // リクエストで使用される各サーバーからのイベントをハンドル処理をバインドしておく.
             _interstitial.OnAdLoaded += HandleOnAdLoaded;

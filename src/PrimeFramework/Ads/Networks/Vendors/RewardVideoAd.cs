@@ -49,7 +49,7 @@ namespace PrimeFramework.Ads.Networks.Vendors
             var request = new AdRequest.Builder()
                 .AddTestDevice("TEST_DEVICE_ID")
                 .Build();
-            _rewardBasedVideoAd.LoadAd(request, UnitAdIdAndroid);
+            _rewardBasedVideoAd.LoadAd(request, UnitAdId);
         }
 
         /// <summary>

@@ -47,6 +47,13 @@ namespace CutTheBalloon
             Camera.main.AddCommandBuffer(CameraEvent.BeforeForwardAlpha, this.buffer);
         }
 
+        void OnDestroy()
+        {
+            // The copies go with this object, even while the camera lives on.
+            if (Camera.main) Camera.main.RemoveCommandBuffer(CameraEvent.BeforeForwardAlpha, this.buffer);
+            this.buffer?.Release();
+        }
+
         Mesh SpriteToMesh(Sprite sprite)
         {
             var mesh = new Mesh();

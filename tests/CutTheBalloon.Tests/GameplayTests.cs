@@ -233,9 +233,10 @@ namespace CutTheBalloon.Tests
             var link = Resources.Load<GameObject>("Prefabs/RopeLink");
             Point walled = new Point { ChainPrefab = link }, reach = new Point { ChainPrefab = link };
             var rope = Gimmick<GenerateRope>(Lay("Walled", 3f, 5f), ("_radius", 3.5f), ("_layerMask", (LayerMask)~0), ("_checkWall", true), ("_point", walled));
-            Lay("Bit", -4f, 1f, typeof(CircleCollider2D)).transform.SetParent(Find("Candy").transform, true);
+            Lay("Bit", -8f / 3f, 1f, typeof(CircleCollider2D)).transform.SetParent(Find("Candy").transform, true);
             Find("Bit").tag = "CupInObject";
-            Gimmick<GenerateRope>(Lay("Reach", -4f, -1f), ("_radius", 2.5f), ("_layerMask", (LayerMask)~0), ("_point", reach));
+            // The bit lies on the way from the third to the candy: it is no wall.
+            Gimmick<GenerateRope>(Lay("Reach", -4f, -1f), ("_radius", 2.5f), ("_layerMask", (LayerMask)~0), ("_checkWall", true), ("_point", reach));
             Host.Wait(0.2f);
             Assert.Empty(rope.ChainHolder);
             Assert.Equal("Candy", reach.ConnectPoint.name);

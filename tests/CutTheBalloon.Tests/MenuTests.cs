@@ -1,6 +1,7 @@
 using System.Linq;
 using CutTheBalloon.Audio;
 using CutTheBalloon.Database;
+using CutTheBalloon.Scene.Argument;
 using Example;
 using PrimeFramework.Audio;
 using PrimeFramework.Audio.Config;
@@ -69,6 +70,8 @@ namespace CutTheBalloon.Tests
             Assert.Equal(new[] { "PlayButton", "WorldSelectButton", "RemoveAdButton", "RestoreButton", "ShopButton" }, Buttons("Home"));
 
             Container.BindToManager<PurchaseManager>().IsAdRemoved = true;
+            Host.Wait(0.1f);
+            Assert.DoesNotContain("RemoveAdButton", Buttons("Home"));
             Host.Start(DataDir);
             Assert.DoesNotContain("banner", GoogleMobileAds.Api.MobileAds.Shown.Concat(AppLovin.Shown));
             Assert.Equal(new[] { "PlayButton", "WorldSelectButton", "ShopButton" }, Buttons("Home"));
@@ -95,6 +98,12 @@ namespace CutTheBalloon.Tests
             Assert.Equal("StageSelect", ActiveScene);
             Assert.Same(UserDatabase.Instance.Stage.World[1], Container.BindToManager<SceneFlow>().NavigationService.LatestArgument);
             Assert.Contains("Stage11", Buttons("StageSelect"));
+
+            // The last world has no next one.
+            Click("NextWorldButton");
+            Assert.Equal("WORLD3", Text("TitleText"));
+            Assert.Equal("COMMING\nSOON", Text("NextWorldButton/Label"));
+            Assert.False(Find("NextWorldButton").GetComponent<Button>().interactable);
         }
 
         [Fact]
@@ -118,6 +127,13 @@ namespace CutTheBalloon.Tests
             Assert.Equal("COMMING\nSOON", Text("NextWorldButton/Label"));
             Assert.False(Find("NextWorldButton").GetComponent<Button>().interactable);
             Assert.Null(Find("NextWorldButton/Arrow"));
+
+            // Back from a stage, stage select gets the stage's argument: it shows and titles the first world.
+            Container.BindToManager<SceneFlow>().NavigationService.Navigator.MoveNavigate.NavigateAsyncAsObservable(
+                SceneInfo.SceneName(SceneInfo.SceneEnum.CutTheBalloon_Scenes_StageSelect), new StageArgument(StageOf(12), false)).Subscribe();
+            Host.Wait(2f);
+            Assert.Equal("WORLD1", Text("TitleText"));
+            Assert.Contains("Stage1", Buttons("StageSelect"));
         }
 
         [Fact]

@@ -129,6 +129,12 @@ namespace CutTheBalloon.Tests
             Assert.Equal("Stage1", ActiveScene);
             Assert.Equal(new[] { "Boot", "Header", "Main", "Stage1" }, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
             Assert.Equal("[GameSequence] Gaming", _log.Last(l => l.StartsWith("[GameSequence]")));
+
+            // A stage opened without a stage argument restarts by its own path.
+            Flow.Navigator.MoveNavigate.NavigateAsyncAsObservable(StageOf(2).StagePath).Subscribe();
+            Host.Wait(2f);
+            Run("click RetryButton", 3f);
+            Assert.Equal("[GameSequence] Gaming", _log.Last(l => l.StartsWith("[GameSequence]")));
         }
 
         [Fact]
@@ -187,10 +193,13 @@ namespace CutTheBalloon.Tests
             }
 
             Assert.Equal(1, Interstitials);
-            Play(20);
-            Clear(8f);
-            Assert.Equal("Comming Soon!!!", Text("NextStageButton"));
-            Assert.DoesNotContain("NextStageButton pressed", Commands.Run("click NextStageButton"));
+            foreach (var last in new[] { 20, 30 })
+            {
+                Play(last);
+                Clear(8f);
+                Assert.Equal("Comming Soon!!!", Text("NextStageButton"));
+                Assert.DoesNotContain("NextStageButton pressed", Commands.Run("click NextStageButton"));
+            }
         }
 
         [Fact]

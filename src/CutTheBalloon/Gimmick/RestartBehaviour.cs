@@ -22,13 +22,12 @@ namespace CutTheBalloon.Gimmick
 
         void Start()
         {
-            // The Restart and Cut subscriptions are not tied to this object's lifetime.
             GameEvent.RestartEvent.ReceiveAsObservable
                 .Where(anchor => anchor.Key == GameEvent.EventEnum.Restart)
                 .Subscribe(_ =>
                 {
                     _gameSequence.Restart();
-                });
+                }).AddTo(this);
 
             GameEvent.Cut.ReceiveAsObservable
                 .Where(anchor => anchor.Key == GameEvent.EventEnum.Cut)
@@ -39,11 +38,11 @@ namespace CutTheBalloon.Gimmick
                     Dispose();
                     _countDownDisposable = CountDownAsObservable().Subscribe();
 
-                });
+                }).AddTo(this);
 
             _gameSequence.ResultState.Complete.AsObservable.Subscribe(_ => Dispose());
             _gameSequence.GameOverState.Complete.AsObservable.Subscribe(_ => Dispose());
-            this.GetManager<SceneFlow>().NavigationService.LoadBefore.AsObservable.Subscribe(_ => Dispose());
+            this.GetManager<SceneFlow>().NavigationService.LoadBefore.AsObservable.Subscribe(_ => Dispose()).AddTo(this);
         }
 
         /// <summary>

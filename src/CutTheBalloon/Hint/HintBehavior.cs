@@ -56,13 +56,12 @@ namespace CutTheBalloon.Hint {
         }
 
         public void EnableNextHint() {
-            // Returns only when hints are off and no finger exists yet; otherwise it carries on.
-            if (!_isEnable && !_fingerNavigate) {
+            // Returns when hints are off or no live finger exists.
+            if (!_isEnable || !_fingerNavigate) {
                 return;
             }
 
             _preHint?.Hide();
-            // Throws if the finger does not exist yet.
             _fingerNavigate.Hide();
             // When no hints remain, everything stays hidden.
             if (_hints.Count <= 0) {
@@ -92,7 +91,7 @@ namespace CutTheBalloon.Hint {
                             _isEnable = isStageScene && stageArgument.UseHint;
                         })
                         .AsUnitObservable()
-                        .Take(1));
+                        .Take(1)).AddTo(this);
 
             flow.NavigationService
                 .Navigated
@@ -110,7 +109,7 @@ namespace CutTheBalloon.Hint {
                     // The first hint appears shortly after navigation; later ones follow each cut.
                     Observable.Timer(TimeSpan.FromSeconds(FirstHintTime))
                         .Subscribe(l => { EnableNextHint(); });
-                });
+                }).AddTo(this);
 
             //カットされた場合ヒントを有効
             GameEvent.Cut.ReceiveAsObservable

@@ -15,8 +15,9 @@ namespace CutTheBalloon.Hook {
 
         public override void Hook(object present, object baseManager) {
             var manager = (UserDatabase)baseManager;
-            // A copy is made so changes at runtime do not touch the asset itself.
-            manager.Stage = Instantiate(_productionAsset);
+            // A copy is made so changes at runtime do not touch the asset itself; the editor plays
+            // its own stage data.
+            manager.Stage = Instantiate(Application.isEditor ? _unityEditorOnlyAsset : _productionAsset);
         }
     }
 }

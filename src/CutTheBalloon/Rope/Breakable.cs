@@ -64,7 +64,8 @@ namespace CutTheBalloon.Rope
                 }
 
                 //Alternative way of breaking: 
-                if (_connectedObject
+                // A link that broke on its angle this step does not break again.
+                if (!_broken && _connectedObject
                     //connected object position
                     && Vector3.Distance(_transform.position, _connectedObject.position) > BreakDistance)
                 {

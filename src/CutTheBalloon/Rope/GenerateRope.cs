@@ -172,8 +172,8 @@ namespace CutTheBalloon.Rope
             if (hit.collider)
             {
                 // True when the first collider on the ray, which has no length limit or layer
-                // mask, is anything other than the target.
-                return hit.transform.gameObject != target;
+                // mask, is anything other than the target or one of its children.
+                return !hit.transform.IsChildOf(target.transform);
             }
 
             return false;

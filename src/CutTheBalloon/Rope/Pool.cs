@@ -65,7 +65,7 @@ namespace CutTheBalloon.Rope
                 }
 
                 // Entries destroyed elsewhere compare as null and are pruned.
-                _pooledObjects.RemoveAt(i);
+                _pooledObjects.RemoveAt(i--);
             }
 
             // Unlike reused entries, this one is not SetActive(true). It keeps the original's

@@ -102,7 +102,7 @@ namespace CutTheBalloon.Rope
 			{
 				// Incomplete entries are skipped so the editor can draw while a point is still
 				// being set up.
-				if(point == null || point.ConnectPoint == null || point.Material == null)
+				if(point == null || point.ConnectPoint == null || point.Material == null || point.ChainPrefab == null)
 				{
 					return;
 				}

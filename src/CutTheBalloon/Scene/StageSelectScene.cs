@@ -65,18 +65,19 @@ namespace CutTheBalloon.Scene
             });
 
             var worlds = Database<UserDatabase>.Instance.Stage.World;
-            // The next world is read by index, so the current world must have a successor in the
-            // list. Clicking reloads this same scene additively with that world as its argument.
-            // The new instance picks the world up above.
-            var nextWorld = worlds[worlds.IndexOf(world) + 1];
+            // The next world is the current one's successor in the list; the last world has none,
+            // which reads as not enabled. Clicking reloads this same scene additively with that
+            // world as its argument. The new instance picks the world up above.
+            var nextWorld = worlds.ElementAtOrDefault(worlds.IndexOf(world) + 1);
+            var isNextEnable = nextWorld != null && nextWorld.IsEnable;
             //--ボタンのインタラクティブ
-            this._btnNextStage.interactable = nextWorld.IsEnable;
+            this._btnNextStage.interactable = isNextEnable;
 
             //--ボタンのテキスト変更
-            this._txtNextStage.text = nextWorld.IsEnable ? "NEXT\nSTAGE" : "COMMING\nSOON";
+            this._txtNextStage.text = isNextEnable ? "NEXT\nSTAGE" : "COMMING\nSOON";
 
             //--ボタンのアイコン変更
-            this._imgArrow.gameObject.SetActive(nextWorld.IsEnable);
+            this._imgArrow.gameObject.SetActive(isNextEnable);
 
             //--ボタンが押されたら
             this._btnNextStage.OnClickAsObservable().Subscribe(_ =>

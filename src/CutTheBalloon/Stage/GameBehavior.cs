@@ -42,7 +42,7 @@ namespace CutTheBalloon.Stage
                             Debug.Log("ゲーム開始演出");
                             var argument = this.GetManager<PrimeFramework.Procedure.Scene.SceneFlow>().NavigationService.LatestArgument as Scene.Argument.StageArgument;
                             // Stage.Text must parse as an integer for the level number.
-                            this.GetManager<PrimeFramework.Analytics.AnalyticsManager>().StageRecord.LevelStart(int.Parse(argument.Stage.Text));
+                            if (argument != null) this.GetManager<PrimeFramework.Analytics.AnalyticsManager>().StageRecord.LevelStart(int.Parse(argument.Stage.Text));
                         });
                 })
                 .AddTo(this);
@@ -103,12 +103,12 @@ namespace CutTheBalloon.Stage
                             
                             Debug.Log("リスタート");
                             var argument = this.GetManager<PrimeFramework.Procedure.Scene.SceneFlow>().NavigationService.LatestArgument as Scene.Argument.StageArgument;
-                            // A restart is logged as a level fail.
-                            this.GetManager<PrimeFramework.Analytics.AnalyticsManager>().StageRecord.LevelFail(int.Parse(argument.Stage.Text));
+                            // A restart of a known stage is logged as a level fail.
+                            if (argument != null) this.GetManager<PrimeFramework.Analytics.AnalyticsManager>().StageRecord.LevelFail(int.Parse(argument.Stage.Text));
                             // Reloads by stage path, or by the active scene path when there is no
                             // stage argument.
                             var sceneName = argument != null ? argument.Stage.StagePath : UnityEngine.SceneManagement.SceneManager.GetActiveScene().path;
-                            argument.IncrementRetry();
+                            argument?.IncrementRetry();
                             
                             if (this.GetManager<PrimeFrameworkExternal.Purchase.PurchaseManager>().IsAdRemoved)
                             {

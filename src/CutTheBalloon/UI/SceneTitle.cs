@@ -50,9 +50,9 @@ namespace CutTheBalloon.UI
                         _txtTitle.text = $"{name:G}".ToUpper();
                         break;
                     case SceneInfo.SceneEnum.CutTheBalloon_Scenes_StageSelect:
-                        // Assumes StageSelect is always entered with a World argument; any other
-                        // argument makes world null and the next line throws.
-                        var world = this.GetManager<SceneFlow>().NavigationService.LatestArgument as World;
+                        // Without a World argument the title falls back to the first world, as the
+                        // stage select scene itself does.
+                        var world = this.GetManager<SceneFlow>().NavigationService.LatestArgument as World ?? UserDatabase.Instance.Stage.World.First();
                         _txtTitle.gameObject.SetActive(true);
                         _txtTitle.text = $"{world.Id}".ToUpper();
                         break;

@@ -24,10 +24,8 @@ namespace CutTheBalloon.UI
 
         private void Start()
         {
-            // This subscription is not tied to the object, so each Start adds another increment;
-            // two live counters would count each cut twice.
             GameEvent.Cut.ReceiveAsObservable.Where(a => a.Key == GameEvent.EventEnum.Cut)
-                .Subscribe(_ => { _cutCountProperty.Value++; });
+                .Subscribe(_ => { _cutCountProperty.Value++; }).AddTo(this);
 
             _cutCountProperty.Subscribe(count =>
             {
@@ -54,7 +52,7 @@ namespace CutTheBalloon.UI
                     _imgIcon.color = Color.white;
                     _txtKnifeCount.color = Color.white;
                 }
-            });
+            }).AddTo(this);
 
             this.GetManager<SceneFlow>().NavigationService.SceneLoadingSequence.DoAfter.AsObservable.Subscribe(argument =>
             {

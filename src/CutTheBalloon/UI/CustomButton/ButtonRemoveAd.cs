@@ -62,7 +62,7 @@ namespace CutTheBalloon.UI.CustomButton
             }
             this.UpdateAsObservable()
                 .Select(_ => purchaseManager.IsAdRemoved)
-                .TakeWhile(a => a)
+                .Where(a => a)
                 .DistinctUntilChanged()
                 .Subscribe(isRmAd => gameObject.SetActive(!isRmAd));
             
@@ -96,12 +96,13 @@ namespace CutTheBalloon.UI.CustomButton
                                 this.GetManager<Sound>().SePlayer.Play(SourceType.Se.OK);
                                 // Disables every button in the scene during the purchase so
                                 // nothing else can be triggered; each outcome below re-enables
-                                // them.
-                                FindObjectsOfType<Button>().ToList().ForEach(b => b.interactable = false);
+                                // the ones that were enabled.
+                                var buttons = FindObjectsOfType<Button>().Where(b => b.interactable).ToList();
+                                buttons.ForEach(b => b.interactable = false);
                                 access.Buyer.PurchaseAsObservable(productInfo.productId)
                                     .CatchIgnore((System.Exception ex) =>
                                     {
-                                        FindObjectsOfType<Button>().ToList().ForEach(b => b.interactable = true);
+                                        buttons.ForEach(b => b.interactable = true);
                                         // A duplicate transaction with a valid receipt means the
                                         // item was already owned, so it is treated as a restore
                                         // instead of a failure.
@@ -119,7 +120,7 @@ namespace CutTheBalloon.UI.CustomButton
                                     })
                                     .Subscribe(productId =>
                                     {
-                                        FindObjectsOfType<Button>().ToList().ForEach(b => b.interactable = true);
+                                        buttons.ForEach(b => b.interactable = true);
                                         // A success callback alone is not trusted; the receipt
                                         // must also validate before ads are removed.
                                         if (!ValidateReceipt(product))

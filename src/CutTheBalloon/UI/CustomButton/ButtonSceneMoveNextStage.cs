@@ -48,17 +48,17 @@ namespace CutTheBalloon.UI.CustomButton
             // first stage of the next world, stage 7 goes to index 7, the eighth stage.
             if (int.Parse(stageArgument.Stage.Text) % 10 == 0)
             {
-                // After the last world this index runs past the end of the list.
-                world = worlds[worlds.IndexOf(sameWorldHerePlayed) + 1];
-                nextPlayStage = world.Stage.First();
+                // After the last world there is no next world, which reads as locked.
+                world = worlds.ElementAtOrDefault(worlds.IndexOf(sameWorldHerePlayed) + 1);
+                nextPlayStage = world?.Stage.First();
             }
             else
             {
                 world = sameWorldHerePlayed;
                 nextPlayStage = sameWorldHerePlayed.Stage[int.Parse(stageArgument.Stage.Text) % 10];
             }
-            // A locked world or stage turns the button into a disabled notice.
-            if (world.IsEnable && nextPlayStage.IsEnable)
+            // A missing or locked world or stage turns the button into a disabled notice.
+            if (world != null && world.IsEnable && nextPlayStage.IsEnable)
             {
                 UserDatabase.Instance.StageRecord.UpdateSelectedStageAsObservable(nextPlayStage).Subscribe();
                 _btnContents = _btnContents ? _btnContents : GetComponent<Button>();

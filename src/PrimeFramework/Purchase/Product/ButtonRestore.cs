@@ -73,12 +73,13 @@ namespace PrimeFramework.Purchase.Product
                                 this.GetManager<Sound>().SePlayer.Play(SourceType.Se.OK);
 
                                 // 他のボタンを全て非アクティブにしておいて、変な操作を回避。
-                                FindObjectsOfType<Button>().ToList().ForEach(b => b.interactable = false);
+                                var buttons = FindObjectsOfType<Button>().Where(b => b.interactable).ToList();
+                                buttons.ForEach(b => b.interactable = false);
                                 access.Restore.RestoreAsObservable().Subscribe(
                                     result =>
                                     {
                                         // フィードバックを見せる。
-                                        FindObjectsOfType<Button>().ToList().ForEach(b => b.interactable = true);
+                                        buttons.ForEach(b => b.interactable = true);
                                         // The dialog reflects the store's restore result, even if
                                         // the receipt check below later fails.
                                         Dialog.Show(

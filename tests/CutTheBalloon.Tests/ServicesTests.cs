@@ -127,11 +127,11 @@ namespace CutTheBalloon.Tests
             var ads = LoadedAds();
             Assert.Equal(1, Run(ads.ShowRewardMovieAsObservable()).count);
 
-            var result = (count: 0, error: (Exception)null);
-            ads.ShowRewardMovieAsObservable().Subscribe(_ => result.count++, e => result.error = e);
+            var video = ads.ShowRewardMovieAsObservable();
             UnityEngine.Object.FindObjectOfType<PrimeFramework.Ads.Networks.Vendors.AppLovinAd>().SendMessage("onAppLovinEventReceived", "HIDDENREWARDED");
-            Assert.Equal(0, result.count);
-            Assert.Equal("HIDDENREWARDED", result.error.Message);
+            var (count, error) = Run(video);
+            Assert.Equal(0, count);
+            Assert.Equal("HIDDENREWARDED", error.Message);
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace _DrawDotPrimeFramework.Ui
             var transition = this.GetManager<Transition>();
             // The fade canvas is opened once and shared by the Before and After handlers, so both
             // fade the same canvas.
-            var open = transition.Open("UI/Transition/FadeCanvas");
+            var fader = transition.Open("UI/Transition/FadeCanvas");
             
             // 遷移の事前に
             flow.NavigationService.SceneLoadingSequence.Before.Recieve(arugment =>
@@ -51,7 +51,7 @@ namespace _DrawDotPrimeFramework.Ui
 
                 // フェーダーをフェードインして
                 // フェードインを掛け終了したらシーンの情報があったらアンインストールを行う
-                return open.FadeIn(0.5f)
+                return fader.FadeIn(0.5f)
                     .AsUnitObservable()
                     .DoOnCompleted(() =>
                 { 
@@ -75,12 +75,12 @@ namespace _DrawDotPrimeFramework.Ui
                             // 何もしない
                         })
                     // 存在する場合
-                    : open.FadeOut(0.5f).AsUnitObservable();
+                    : fader.FadeOut(0.5f).AsUnitObservable();
             });
 
 
             // 遷移
-            flow.NavigationService.SceneLoadingSequence.Do.Recieve(unit =>
+            flow.NavigationService.SceneLoadingSequence.Do.Recieve(argument =>
             {
                 // The load step itself only waits 0.1 seconds.
                 return Observable.Timer(TimeSpan.FromSeconds(0.1f)).AsUnitObservable();

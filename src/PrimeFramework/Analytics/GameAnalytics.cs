@@ -76,9 +76,9 @@ namespace PrimeFramework.Analytics
                 var currencyAmount = decimal.ToInt32(product.metadata.localizedPrice * 100);
 
                 // レシート.
-                var r = JsonUtility.FromJson<Receipt>(receipt);
+                var storeReceipt = JsonUtility.FromJson<Receipt>(receipt);
                 // Payloadを持つレシート.
-                var p = JsonUtility.FromJson<PayloadAndroid>(r.Payload);
+                var payload = JsonUtility.FromJson<PayloadAndroid>(storeReceipt.Payload);
 
 
                 // 課金記録.
@@ -88,8 +88,8 @@ namespace PrimeFramework.Analytics
                     isConsumable ? "consumable" : "nonconsumable",
                     id,
                     "vcCartType",
-                    p.json,
-                    p.signature
+                    payload.json,
+                    payload.signature
                 );
             }
 

@@ -36,23 +36,23 @@ namespace CutTheBalloon.Rope
             {
                 if (_generated) return;
 
-                var result = Physics2D
+                var colliders = Physics2D
                     .OverlapCircleAll(transform.position, _radius, (int) _layerMask);
                 
                 // Takes the first match in OverlapCircleAll's order. No distance ordering is
                 // applied.
-                var point = result
-                    .Select(collider1 => collider1.gameObject)
+                var target = colliders
+                    .Select(collider => collider.gameObject)
                     .FirstOrDefault(o => o.CompareTag(_targetTag));
                 
-                if (point == null) return;
+                if (target == null) return;
                 // A tagged object nested in tagged parents is replaced by its topmost tagged
                 // ancestor.
-                point = ChangeTargetParent(point);
+                target = ChangeTargetParent(target);
                 
                 // A blocked target is skipped for this frame only and retried on the next one.
-                if (_checkWall && IsHitWall2WayPoint(point, this.gameObject)) return;
-                _point.ConnectPoint = point.transform;
+                if (_checkWall && IsHitWall2WayPoint(target, this.gameObject)) return;
+                _point.ConnectPoint = target.transform;
                 AddRope(_point);
                 _generated = true;
                 _disposable.Dispose();

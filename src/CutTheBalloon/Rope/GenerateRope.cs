@@ -113,19 +113,19 @@ namespace CutTheBalloon.Rope
             
             // Distance joints go on both ends with autoConfigureDistance off, so the distance is
             // not taken from the current gap.
-            var distJoint = AddDistanceJoint2D(this.gameObject);
-            var distanceJoint = AddDistanceJoint2D(point.ConnectPoint.gameObject);
+            var selfJoint = AddDistanceJoint2D(this.gameObject);
+            var targetJoint = AddDistanceJoint2D(point.ConnectPoint.gameObject);
             // RopeLength is always 1 here.
             var chainList = rope.CreateRope(chainsHolder, point.ChainPrefab, transform, point.ConnectPoint, false, false, true, true, true, true, point.Material, point.Width,
                 RopeLength);
             ChainHolder.Add(new ChainHolder(chainsHolder, chainList));
 
-            distJoint.anchor = point.SelfAnchor;
-            distJoint.connectedAnchor = point.SelfAnchorOffset; 
-            distanceJoint.anchor = point.Anchor;
-            distanceJoint.connectedAnchor = point.AnchorOffset;
+            selfJoint.anchor = point.SelfAnchor;
+            selfJoint.connectedAnchor = point.SelfAnchorOffset; 
+            targetJoint.anchor = point.Anchor;
+            targetJoint.connectedAnchor = point.AnchorOffset;
 
-            var enumerable = chainList.Count;
+            var linkCount = chainList.Count;
             foreach (var item in chainList.Indexed())
             {
                 if (point.MakeRopeCollision == false)
@@ -137,18 +137,18 @@ namespace CutTheBalloon.Rope
 
                     // RopeMass is scaled by 1000 to an integer, and the share returned for this
                     // index is divided back by 1000. For example, 0.25 becomes 250.
-                    var factor = (point.RopeMass * MassAnchor).ToInt();
+                    var scaledMass = (point.RopeMass * MassAnchor).ToInt();
                     item.Item1.GetComponent<Rigidbody2D>().mass =
-                        MathUtility.EqualityShareAt(enumerable, factor, item.Item2) /
+                        MathUtility.EqualityShareAt(linkCount, scaledMass, item.Item2) /
                         (float) MassAnchor;
             }
         }
 
         private DistanceJoint2D AddDistanceJoint2D(GameObject target)//ロープに距離ジョイントをアタッチ
         {
-            var ds = target.AddComponent<DistanceJoint2D>();
-            ds.autoConfigureDistance = false;
-            return ds;
+            var joint = target.AddComponent<DistanceJoint2D>();
+            joint.autoConfigureDistance = false;
+            return joint;
         }
 
         private static Color GetColor(float index)

@@ -42,15 +42,15 @@ namespace CutTheBalloon.Rope
 		public void AddRope(Point point)
 		{
 			var rope = new Rope2D();
-			var chain = new GameObject("Chains Holder");
-			chain.transform.position = new Vector3(0,0,1);
+			var chainsHolder = new GameObject("Chains Holder");
+			chainsHolder.transform.position = new Vector3(0,0,1);
 			
 			var distanceJoint = AddDistanceJoint2D(gameObject);
 			var chainDistanceJoint = AddDistanceJoint2D(point.ConnectPoint.gameObject);
 			
-			var transforms = rope.CreateRope(chain, point.ChainPrefab, transform, point.ConnectPoint, false, false, true,
+			var transforms = rope.CreateRope(chainsHolder, point.ChainPrefab, transform, point.ConnectPoint, false, false, true,
 											  true, true, true, point.Material, point.Width, RopeLength);
-			ChainHolder.Add(new ChainHolder(chain, transforms));
+			ChainHolder.Add(new ChainHolder(chainsHolder, transforms));
 
 			distanceJoint.anchor = point.SelfAnchor;
 			distanceJoint.connectedAnchor = point.SelfAnchorOffset;
@@ -106,9 +106,9 @@ namespace CutTheBalloon.Rope
 				{
 					return;
 				}
-				var  c = Rope2D.ChainCount(transform,point.ConnectPoint.transform, point.ChainPrefab.GetComponent<Renderer>().bounds);
+				var  chainCount = Rope2D.ChainCount(transform,point.ConnectPoint.transform, point.ChainPrefab.GetComponent<Renderer>().bounds);
 				// A guide line is drawn only where at least two links would fit.
-				if(c>= 2)
+				if(chainCount>= 2)
 				{
 					// Counting before taking the colour gives fractions 1/n to 1, so the last
 					// drawn line is fully magenta.

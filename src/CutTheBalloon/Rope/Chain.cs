@@ -22,13 +22,13 @@ namespace CutTheBalloon.Rope
                     gameObject.GetComponent<Renderer>().enabled = false;
                 }
 
-                var parentObj = gameObject.transform.parent != null ? gameObject.transform.parent.GetComponent<UseLineRenderer>() : null;
+                var parentLine = gameObject.transform.parent != null ? gameObject.transform.parent.GetComponent<UseLineRenderer>() : null;
 
 
-                // A non-null parentObj already implies a parent.
-                if (gameObject.transform.parent && parentObj != null)
+                // A non-null parentLine already implies a parent.
+                if (gameObject.transform.parent && parentLine != null)
                 {
-                    parentObj.Split(gameObject.name, true);
+                    parentLine.Split(gameObject.name, true);
                 }
             }).AddTo(this);
         }

@@ -50,31 +50,31 @@ namespace CutTheBalloon.Rope {
             var mousePress = ForTouchScreen ? Input.touchCount > 0 : Input.GetMouseButton(1);
 
             if (mousePress) {
-                Vector3 screenPosition;
+                Vector3 worldPosition;
 
                 if (ForTouchScreen) {
                     if (UsePerspectiveCamera) {
-                        screenPosition = _camera.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, DistanceFromCamera));
+                        worldPosition = _camera.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, DistanceFromCamera));
                     } else {
-                        screenPosition = _camera.ScreenToWorldPoint(Input.GetTouch(0).position);
+                        worldPosition = _camera.ScreenToWorldPoint(Input.GetTouch(0).position);
                     }
                 } else if (UsePerspectiveCamera) {
-                    screenPosition = _camera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, DistanceFromCamera));
+                    worldPosition = _camera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, DistanceFromCamera));
                 } else {
-                    screenPosition = _camera.ScreenToWorldPoint(Input.mousePosition);
+                    worldPosition = _camera.ScreenToWorldPoint(Input.mousePosition);
                 }
 
                 if (!UsePerspectiveCamera) {
                     // With an orthographic camera the depth is pinned to -1 so the dragger keeps
                     // one z regardless of camera position.
-                    screenPosition.z = -1;
+                    worldPosition.z = -1;
                 }
 
-                Dragger.transform.position = screenPosition;
+                Dragger.transform.position = worldPosition;
 
                 // A zero direction makes the ray test only the point itself, returning whatever
                 // collider on LayerMask lies under the pointer.
-                var hit2D = Physics2D.Raycast(screenPosition, Vector2.zero, Mathf.Infinity, LayerMask);
+                var hit2D = Physics2D.Raycast(worldPosition, Vector2.zero, Mathf.Infinity, LayerMask);
 
                 // The first object under the pointer is kept for the whole press, so a tack stays
                 // held even when the pointer moves faster than the tack and leaves its collider.
@@ -105,7 +105,7 @@ namespace CutTheBalloon.Rope {
                 // A tack without a Rigidbody2D never starts a spring drag, so it is moved by
                 // setting its position each frame instead.
                 if (!_dragging && _hitObject && _hitObject.CompareTag("tack")) {
-                    _hitObject.position = screenPosition;
+                    _hitObject.position = worldPosition;
                     _movingTransform = true;
                 }
             } else {

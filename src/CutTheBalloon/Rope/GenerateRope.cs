@@ -37,7 +37,7 @@ namespace CutTheBalloon.Rope
                 if (_generated) return;
 
                 var colliders = Physics2D
-                    .OverlapCircleAll(transform.position, _radius, (int) _layerMask);
+                    .OverlapCircleAll(transform.position, _radius, _layerMask);
                 
                 // Takes the first match in OverlapCircleAll's order. No distance ordering is
                 // applied.

@@ -41,9 +41,9 @@ namespace CutTheBalloon.Stage
                     // The zoomed size is ZoomSize of the current size. For example, size 10 gives
                     // 6, and the clamp ranges are then rangeY 10 - 6 = 4 and rangeX 4 * 0.5625 =
                     // 2.25.
-                    var move = cam.orthographicSize * ZoomSize;
-                    var rangeX = cam.orthographicSize * BaseAspectX - move * BaseAspectX;
-                    var rangeY = cam.orthographicSize - move;
+                    var zoomedSize = cam.orthographicSize * ZoomSize;
+                    var rangeX = cam.orthographicSize * BaseAspectX - zoomedSize * BaseAspectX;
+                    var rangeY = cam.orthographicSize - zoomedSize;
                     var playerPos = player.transform.position;
 
                     // Clamps x to [-rangeX, rangeX] and y to [-rangeY, rangeY], both measured from
@@ -82,11 +82,11 @@ namespace CutTheBalloon.Stage
         {
             // The start size is captured once; the tween runs from it to size * moveSize.
             float size = cam.orthographicSize;
-            return DOTween.To(() => size, num =>
+            return DOTween.To(() => size, tweenedSize =>
                 {
                     // The camera may be destroyed mid-tween, for example by a scene change.
                     if (cam != null)
-                        cam.orthographicSize = num;
+                        cam.orthographicSize = tweenedSize;
                 }
                 , size * moveSize, time).SetEase(Ease.OutQuad);
         }

@@ -28,7 +28,7 @@ namespace CutTheBalloon.Stage
                     GameEvent.RopeCut.ReceiveAsObservable.Where(anchor => anchor.Key == GameEvent.EventEnum.RopeCut).AsUnitObservable())
                 .ThrottleFirst(TimeSpan.FromSeconds(ThrottleTime))
                 .Where(_ => _canCount)
-                .Subscribe(anchor => CutTheBalloon.Event.GameEvent.Cut.Publish(Unit.Default, true))
+                .Subscribe(_ => CutTheBalloon.Event.GameEvent.Cut.Publish(Unit.Default, true))
                 .AddTo(this);
         }
     }

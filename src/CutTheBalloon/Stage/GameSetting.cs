@@ -15,7 +15,7 @@ namespace CutTheBalloon.Stage
 
         void Awake()
         {
-            var sceneFlow = DiExtends.GetManager<SceneFlow>(this);
+            var sceneFlow = this.GetManager<SceneFlow>();
             sceneFlow.NavigationService.Navigated.AsObservable.Subscribe(state =>
             {
                 // A fresh instance is made per navigation, so copies pile up if the scene is not

@@ -37,13 +37,13 @@ namespace CutTheBalloon.Hint {
             _pressPositionQueue.DownPosition.Clear();
             _pressPositionQueue.UpPosition.Clear();
             Debug.Log("hint count " + lineHints.Length);
-            hints.Sort((hint, hint1) => {
-                if (hint.HintNumber == hint1.HintNumber) {
+            hints.Sort((hint, other) => {
+                if (hint.HintNumber == other.HintNumber) {
                     // Equal numbers are only logged, and their order after sorting is not fixed.
                     Debug.LogError($"ヒントの番号が同じです {hint.HintNumber}番");
                 }
 
-                return hint.HintNumber - hint1.HintNumber;
+                return hint.HintNumber - other.HintNumber;
             });
 
             hints.ForEach(hint => {

@@ -14,22 +14,22 @@ public class PaperSplash : MonoBehaviour
 			.Range(0, 15)
 			.Subscribe(_ =>
 			{
-				var randx = UnityEngine.Random.Range(-1f, 1f);
-				var randy = UnityEngine.Random.Range(-2f, 0f);
+				var offsetX = UnityEngine.Random.Range(-1f, 1f);
+				var offsetY = UnityEngine.Random.Range(-2f, 0f);
 				var paper = Instantiate(_paperPrefab, transform.localPosition + Vector3.back * 5, Quaternion.identity,
 					transform);
-				paper.transform.AddLocalPositionX(randx);
-				paper.transform.AddLocalPositionY(randy);
+				paper.transform.AddLocalPositionX(offsetX);
+				paper.transform.AddLocalPositionY(offsetY);
 
-				var randX = UnityEngine.Random.Range(-1.25f, 1.25f);
-				var randY = UnityEngine.Random.Range(0.5f, 1.5f);
-				// Every 10 ms a piece moves one fifteenth of its random step. For example, randY
+				var stepX = UnityEngine.Random.Range(-1.25f, 1.25f);
+				var stepY = UnityEngine.Random.Range(0.5f, 1.5f);
+				// Every 10 ms a piece moves one fifteenth of its random step. For example, stepY
 				// 1.5 gives 0.1 up per tick. It stops when the splash is destroyed.
 				Observable.Interval(TimeSpan.FromMilliseconds(10))
 					.Subscribe(__ =>
 					{
-						paper.transform.AddLocalPositionY(randY / 15f);
-						paper.transform.AddLocalPositionX(randX / 15f);
+						paper.transform.AddLocalPositionY(stepY / 15f);
+						paper.transform.AddLocalPositionX(stepX / 15f);
 					}).AddTo(this);
 			});
 	}

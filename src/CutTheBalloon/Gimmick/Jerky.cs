@@ -11,12 +11,12 @@ namespace CutTheBalloon.Gimmick {
         /// <summary>
         /// Same tag the Cup watches for.
         /// </summary>
-        private const string CompareTag = "CupInObject";
+        private const string Tag = "CupInObject";
 
         private void Start() {
             // Disappears when it touches an object tagged for the cup.
             this.OnTriggerEnter2DAsObservable()
-                .Where(d => d.CompareTag(CompareTag))
+                .Where(d => d.CompareTag(Tag))
                 .Subscribe(_ => { Destroy(gameObject); });
         }
     }

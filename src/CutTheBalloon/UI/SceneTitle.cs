@@ -87,7 +87,7 @@ namespace CutTheBalloon.UI
             this.GetManager<SceneFlow>().NavigationService.LoadAfter.AsObservable
                 .Subscribe(argument =>
                 {
-                    SetSceneTitle(((INavigationArgumentScene) argument).AfterScene);
+                    SetSceneTitle(argument.AfterScene);
                 })
                 .AddTo(this);
         }

@@ -56,7 +56,7 @@ namespace CutTheBalloon.UI
 
             this.GetManager<SceneFlow>().NavigationService.SceneLoadingSequence.DoAfter.AsObservable.Subscribe(argument =>
             {
-                if (((INavigationArgumentObject) argument).Argument is StageArgument stage)
+                if (argument.Argument is StageArgument stage)
                 {
                     _txtKnifeCount.text = $"×{stage.Stage.CutCount}";
                     // The forced notify redraws the color even when the count is already 0.

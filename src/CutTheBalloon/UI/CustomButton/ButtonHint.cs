@@ -45,7 +45,7 @@ namespace CutTheBalloon.UI.CustomButton
                 {
                     // Null when the navigation did not carry a StageArgument, which turns the hint
                     // button into a no-op.
-                    _stageArgument = ((INavigationArgumentObject)argument).Argument as StageArgument;
+                    _stageArgument = argument.Argument as StageArgument;
 
                     //ヒント表示する場合はFingerNavigateする
                     

@@ -50,11 +50,11 @@ namespace CutTheBalloon.UI.Screen
                 .OpenWindow("UI/Window/DialogWindow");
 
             window.OpenScreenAsObservable("UI/Screen/Dialog/ConfirmScreen")
-                .Subscribe(a =>
+                .Subscribe(screen =>
                 {
                     // The confirm prefab must carry an IConfirm component, and its OK button needs
                     // a legacy Text child, not a TMP one.
-                    var frame = a.GetComponent<IConfirm>();
+                    var frame = screen.GetComponent<IConfirm>();
                     frame.GameObject.SetActive(true);
                     frame.Title.text = message.Title;
                     frame.Body.text = message.Message;
@@ -88,9 +88,9 @@ namespace CutTheBalloon.UI.Screen
                 .OpenWindow("UI/Window/DialogWindow");
 
             window.OpenScreenAsObservable("UI/Screen/Dialog/NoticeScreen")
-                .Subscribe(a =>
+                .Subscribe(screen =>
                 {
-                    var frame = a.GetComponent<IConfirm>();
+                    var frame = screen.GetComponent<IConfirm>();
                     frame.GameObject.SetActive(true);
                     frame.Title.text = message.Title;
                     frame.Body.text = message.Message;

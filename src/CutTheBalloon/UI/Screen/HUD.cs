@@ -29,7 +29,7 @@ namespace CutTheBalloon.UI.Screen
                 var window = Container.BindToManager<Ui>().ScenePresenter.OpenWindow("UI/Window/HUDWindow");
 
                 return window.OpenScreenAsObservable("UI/Screen/HUD/TextHUD")
-                    .Select(a => a.GetComponent<TextHUD>())
+                    .Select(screen => screen.GetComponent<TextHUD>())
                     .Do(hud =>
                     {
                         hud.gameObject.SetActive(true);
@@ -60,7 +60,7 @@ namespace CutTheBalloon.UI.Screen
                 var window = Container.BindToManager<Ui>().ScenePresenter.OpenWindow("UI/Window/HUDWindow");
 
                 return window.OpenScreenAsObservable("UI/Screen/HUD/TextHUD")
-                    .Select(a => a.GetComponent<TextHUD>())
+                    .Select(screen => screen.GetComponent<TextHUD>())
                     .Do(hud =>
                     {
                         hud.gameObject.SetActive(true);

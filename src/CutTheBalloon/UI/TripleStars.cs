@@ -45,7 +45,7 @@ namespace CutTheBalloon.UI
             // StarsProperty.Value. A value of 0 completes on the first tick with no twinkle.
             return Observable.Interval(TimeSpan.FromSeconds(0.25f))
                 .Select(_ => 1)
-                .Scan(0, (a, index) => a + index)
+                .Scan(0, (index, step) => index + step)
                 .TakeWhile(index => index <= this.StarsProperty.Value)
                 .Do(index =>
                 {

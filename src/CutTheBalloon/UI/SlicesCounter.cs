@@ -43,9 +43,9 @@ namespace CutTheBalloon.UI
                 {
                     // Each cut over the limit darkens the icon by about a third: -1 gives 0.667,
                     // -2 gives 0.334, and -3 gives about 0, which is black.
-                    var value = (10f + (cutCount * 3.33f)) / 10f;
-                    _imgIcon.color = new Color(1f * value, 1f * value, 1f * value);
-                    _txtKnifeCount.color = new Color(1f * value, 1f * value, 1f * value);
+                    var brightness = (10f + (cutCount * 3.33f)) / 10f;
+                    _imgIcon.color = new Color(1f * brightness, 1f * brightness, 1f * brightness);
+                    _txtKnifeCount.color = new Color(1f * brightness, 1f * brightness, 1f * brightness);
                 }
                 else
                 {

@@ -27,9 +27,9 @@ namespace CutTheBalloon
         /// </summary>
         public static bool IsUnlockedWorld(World world)
         {
-            var userStageRecord = UserDatabase.Instance.Stage;
+            var stageAsset = UserDatabase.Instance.Stage;
             // ワールド1だったらindex0
-            var worldIndex = userStageRecord.World.IndexOf(world);
+            var worldIndex = stageAsset.World.IndexOf(world);
             // For example, index 1 gives stage 11, which is in the default list.
             var worldFirstStageNo = worldIndex * STAGES_PER_WORLD + 1;
             return DEFAULT_UNLOCKED_STAGES.ToList().Contains(worldFirstStageNo) ||

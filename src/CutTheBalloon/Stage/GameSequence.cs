@@ -120,9 +120,7 @@ namespace CutTheBalloon.Stage
             sceneFlow.NavigationService.Navigated.AsObservable
                 .Subscribe(state =>
                 {
-                    // The cast assumes every navigation argument is a scene argument; any other
-                    // type throws here.
-                    var shouldChangeState = SceneInfo.StageNames.Contains(((INavigationArgumentScene)state).AfterScene);
+                    var shouldChangeState = SceneInfo.StageNames.Contains(state.AfterScene);
 
                     // The machine moves only after a stage navigation; any other locks it.
                     _tfsm.CanChangeState = shouldChangeState;

@@ -83,12 +83,12 @@ namespace CutTheBalloon.UI.CustomButton
                 // The orb is spent before navigation, so a failed load still costs the orb.
                 UserDatabase.Instance.UserRecord.OrbUpdateAsObservable(-1).Subscribe();
 
-                var sceneFlow = this.GetManager<SceneFlow>().NavigationService;
-                var scenePath = sceneFlow.LatestScene;
+                var navigationService = this.GetManager<SceneFlow>().NavigationService;
+                var scenePath = navigationService.LatestScene;
                 // Reloads the same stage with the hint flag set; 3 is passed to StageArgument
                 // unchanged.
                 var argument = new StageArgument(_stageArgument.Stage, true, 3);
-                sceneFlow.Navigator.MoveNavigate.NavigateAsyncAsObservable(scenePath, argument, LoadSceneMode.Single)
+                navigationService.Navigator.MoveNavigate.NavigateAsyncAsObservable(scenePath, argument, LoadSceneMode.Single)
                     .Subscribe();
             }
             else //Videoで起動させる
@@ -97,10 +97,10 @@ namespace CutTheBalloon.UI.CustomButton
                 // reloads nothing.
                 this.GetManager<AdManager>().ShowRewardMovieAsObservable().Subscribe(_ =>
                 {
-                    var sceneFlow = this.GetManager<SceneFlow>().NavigationService;
-                    var scenePath = sceneFlow.LatestScene;
+                    var navigationService = this.GetManager<SceneFlow>().NavigationService;
+                    var scenePath = navigationService.LatestScene;
                     var argument = new StageArgument(_stageArgument.Stage, true, 3);
-                    sceneFlow.Navigator.MoveNavigate.NavigateAsyncAsObservable(scenePath, argument, LoadSceneMode.Single)
+                    navigationService.Navigator.MoveNavigate.NavigateAsyncAsObservable(scenePath, argument, LoadSceneMode.Single)
                         .Subscribe();
                 });
             }
@@ -137,13 +137,13 @@ namespace CutTheBalloon.UI.CustomButton
 
 
             // True from the fourth play onward, for example PlayCount 4.
-            var entryCount       = _stageArgument.PlayCount >= ShowFingerCount;
+            var reachedPlayCount = _stageArgument.PlayCount >= ShowFingerCount;
             var Guardstage       = _stageArgument.Stage.StagePath == SceneInfo.StageName(SceneInfo.StageEnum.CutTheBalloon_Scenes_BuildStage_World1_Stage3);
             var firstTry         = !_stageArgument.UseHint;
 
             //ヒント未使用かつ
             //(規定回数プレイしたか、1-3のステージ)
-            return firstTry && (entryCount || Guardstage);
+            return firstTry && (reachedPlayCount || Guardstage);
         }
     }
 }

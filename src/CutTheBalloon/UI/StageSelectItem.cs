@@ -26,7 +26,7 @@ namespace CutTheBalloon.UI
                 // awaited; both only start when subscribed.
                 PrimeFramework.Semantic.Database<UserDatabase>.Instance.StageRecord.UpdateSelectedStageAsObservable(StageProperty.Value).Subscribe();
                 var arg = new StageArgument(StageProperty.Value, StageProperty.Value.IsFreeHint);
-                DiExtends.GetManager<SceneFlow>(this).NavigationService.Navigator.MoveNavigate
+                this.GetManager<SceneFlow>().NavigationService.Navigator.MoveNavigate
                     .NavigateAsyncAsObservable(StageProperty.Value.StagePath, arg).Subscribe();
             });
             

@@ -54,11 +54,11 @@ namespace CutTheBalloon.UI
                     Observable.Timer(TimeSpan.FromSeconds(0.25f))
                         .Subscribe(_ =>
                         {
-                            DiExtends.GetManager<Sound>(this).SePlayer.Play(SourceType.Se.Star, 0.0f);
+                            this.GetManager<Sound>().SePlayer.Play(SourceType.Se.Star, 0.0f);
 
                             // Vibrates only when the device supports it and the vibration setting
                             // is on.
-                            if (TapticManager.IsSupport() && DiExtends.GetManager<SoundSetting>(this).IsVibrationEnable)
+                            if (TapticManager.IsSupport() && this.GetManager<SoundSetting>().IsVibrationEnable)
                             {
                                 TapticManager.Impact(ImpactFeedback.Medium);
                             }

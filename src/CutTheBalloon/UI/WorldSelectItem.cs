@@ -23,7 +23,7 @@ namespace CutTheBalloon.UI
             this._onClickButtonAsObservable.Subscribe(_ =>
             {                
                 // Loads the stage select scene additively, with the chosen world as its argument.
-                DiExtends.GetManager<SceneFlow>(this).NavigationService.Navigator.MoveNavigate
+                this.GetManager<SceneFlow>().NavigationService.Navigator.MoveNavigate
                     .NavigateAsyncAsObservable(SceneInfo.SceneName(SceneInfo.SceneEnum.CutTheBalloon_Scenes_StageSelect)
                         , this.WorldProperty.Value
                         , LoadSceneMode.Additive)

@@ -34,7 +34,7 @@ namespace CutTheBalloon.UI.CustomButton
                 this.GetManager<Sound>().BgmPlayer.Stop();
             })
             .SelectMany(_ =>
-                Observable.CatchIgnore(this.GetManager<AdManager>().ShowRewardMovieAsObservable(null))
+                this.GetManager<AdManager>().ShowRewardMovieAsObservable(null).CatchIgnore()
                     .DoOnCompleted(() =>
                     {
                         this.GetManager<Sound>().BgmPlayer.Play(SourceType.BgmEnum.Main, 0.9f);
